@@ -167,7 +167,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     // Each entry needs its own dictionary instance, because the context menu finds
                     // the entry's position by comparing Tag identity.
                     checkBox.Tag = values;
-                    checkBox.Content = string.Format("{0} - {1}, {2} ({3})", textBoxCustomIdsName.Text, game, region, customGameId[customEntryCount]);
+                    checkBox.Content = string.Format("{0} - {1}, {2} ({3})", customGameName[customEntryCount], game, region, customGameId[customEntryCount]);
                     checkBox.IsChecked = true;
 
                     stackPanelCustomIds.Children.Add(checkBox);

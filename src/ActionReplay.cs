@@ -246,7 +246,8 @@ namespace Pokemon_Mystery_Gift_Editor
         public PCD[] PCDs = new PCD[3]; // one PCD for each of the save files (mutually activable)
         /// <summary>
         /// One row per built-in game, in the order Diamond, Pearl, Platinum, HeartGold, SoulSilver.
-        /// Each row needs a flag per edition name, which is nine per row as the tables stand.
+        /// Each row needs a flag per edition name, which is nine per row as the tables stand. Row 5
+        /// holds a flag per custom game ID; unticked ones are left out like unticked editions.
         /// </summary>
         public bool[][] GameTypes
         {
@@ -370,6 +371,10 @@ namespace Pokemon_Mystery_Gift_Editor
                 // type outside the three families leaves the offset at 0.
                 for (int i = 0; i < this.CustomGameType.Length; i++)
                 {
+                    if (!this.GameTypes[5][i])
+                    {
+                        continue;
+                    }
                     string name = this.CustomGameName[i];
                     string id = this.CustomGameId[i];
                     Enums.GameRegion region = this.CustomGameRegion[i];
@@ -467,6 +472,10 @@ namespace Pokemon_Mystery_Gift_Editor
                 // the region must lie in 0..8.
                 for (int i = 0; i < this.CustomGameType.Length; i++)
                 {
+                    if (!this.GameTypes[5][i])
+                    {
+                        continue;
+                    }
                     string name = this.CustomGameName[i];
                     string id = this.CustomGameId[i];
                     Enums.GameRegion region = this.CustomGameRegion[i];

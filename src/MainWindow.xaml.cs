@@ -373,7 +373,7 @@ namespace Pokemon_Mystery_Gift_Editor
                         ti.Header = "New PCD";
                         ti.Tag = new PCD();
                         control = new PCDControl();
-                        (control as PCDControl).Pcd = new PCD();
+                        (control as PCDControl).Pcd = (PCD)ti.Tag;
 
                         break;
                     }
@@ -382,7 +382,7 @@ namespace Pokemon_Mystery_Gift_Editor
                         ti.Header = "New PGT";
                         ti.Tag = new PGT();
                         control = new PGTControl();
-                        (control as PGTControl).Pgt = new PGT();
+                        (control as PGTControl).Pgt = (PGT)ti.Tag;
 
                         break;
                     }
@@ -391,7 +391,7 @@ namespace Pokemon_Mystery_Gift_Editor
                         ti.Header = "New PGF";
                         ti.Tag = new PGF();
                         control = new PGFControl();
-                        (control as PGFControl).Pgf = new PGF();
+                        (control as PGFControl).Pgf = (PGF)ti.Tag;
 
                         break;
                     }
@@ -918,8 +918,8 @@ namespace Pokemon_Mystery_Gift_Editor
                         
                         if (reload)
                         {
-                            SAVControl savControl = ((this.tabControlMysteryGifts.SelectedContent as ScrollViewer).Content as Grid).Children[0] as SAVControl;
-                            savControl.ReloadGUI();
+                            UIElement savControl = ((this.tabControlMysteryGifts.SelectedContent as ScrollViewer).Content as Grid).Children[0];
+                            if (savControl is SAVBWControl) (savControl as SAVBWControl).ReloadGUI(); else (savControl as SAVControl).ReloadGUI();
                         }
                     }
                 }
@@ -1106,8 +1106,8 @@ namespace Pokemon_Mystery_Gift_Editor
 
                             if (reload)
                             {
-                                SAVControl savControl = ((this.tabControlMysteryGifts.SelectedContent as ScrollViewer).Content as Grid).Children[0] as SAVControl;
-                                savControl.ReloadGUI();
+                                UIElement savControl = ((this.tabControlMysteryGifts.SelectedContent as ScrollViewer).Content as Grid).Children[0];
+                                if (savControl is SAVBWControl) (savControl as SAVBWControl).ReloadGUI(); else (savControl as SAVControl).ReloadGUI();
                             }
                         }
                     }

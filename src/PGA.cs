@@ -139,7 +139,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     if (((data[i] >> 4) & 0x1) == 0x1) { foundWCIDs.Add((ushort)((8 * i) + 4)); }
                     if (((data[i] >> 5) & 0x1) == 0x1) { foundWCIDs.Add((ushort)((8 * i) + 5)); }
                     if (((data[i] >> 6) & 0x1) == 0x1) { foundWCIDs.Add((ushort)((8 * i) + 6)); }
-                    if (((data[i] >> 7) & 0x1) == 0x1 && (8 * i) + 7 < 2047) { foundWCIDs.Add((ushort)((8 * i) + 7)); }
+                    if (((data[i] >> 7) & 0x1) == 0x1 && (8 * i) + 7 <= 2047) { foundWCIDs.Add((ushort)((8 * i) + 7)); }
                 }
                 return foundWCIDs;
             }
@@ -337,15 +337,17 @@ namespace Pokemon_Mystery_Gift_Editor
             for (int id = 0; id < pgfs.Length; id++)
             {
                 PGF checkPgf = this.GetPGF(id);
+                bool pgfChanged;
                 // Stops at the first slot that fails. Slots cleaned before that point stay written
                 // back.
-                passed = checkPgf.CheckSave(out contentsChanged);
+                passed = checkPgf.CheckSave(out pgfChanged);
                 if (!passed)
                 {
                     return passed;
                 }
-                if (contentsChanged)
+                if (pgfChanged)
                 {
+                    contentsChanged = true;
                     this.SetPGF(id, checkPgf);
                 }
             }

@@ -113,9 +113,10 @@ namespace Pokemon_Mystery_Gift_Editor
 
         public void ReloadGUI() // Resets the GUI according to the current Mystery Gift values
         {
-            // Selecting slot 0 lets the combo's selection handler load that gift into the gift
-            // editor.
+            // Selecting slot 0 raises no SelectionChanged when it is already selected, so its card
+            // is shown here as well.
             comboBoxGiftCurrent.SelectedIndex = 0;
+            PgfControl.Pgf = CurrentGift;
             ReloadGameGUI();
             UpdateGUI();
         }

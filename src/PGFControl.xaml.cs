@@ -946,6 +946,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             // Checking the box writes the six values currently in the inputs. Clearing it disables
             // the inputs and writes 255 to all six bytes, the value ReloadGUI reads as "no IVs".
+            // While a card loads, only the inputs follow the box: its bytes already hold its IVs.
             if (checkBoxIVs.IsChecked == true)
             {
                 numericUpDownIVHP.IsEnabled = true;
@@ -954,12 +955,15 @@ namespace Pokemon_Mystery_Gift_Editor
                 numericUpDownIVSpAtk.IsEnabled = true;
                 numericUpDownIVSpDef.IsEnabled = true;
                 numericUpDownIVSpd.IsEnabled = true;
-                Pgf.SetRawDataInt(67, 1, (int)numericUpDownIVHP.Value);
-                Pgf.SetRawDataInt(68, 1, (int)numericUpDownIVAtk.Value);
-                Pgf.SetRawDataInt(69, 1, (int)numericUpDownIVDef.Value);
-                Pgf.SetRawDataInt(70, 1, (int)numericUpDownIVSpAtk.Value);
-                Pgf.SetRawDataInt(71, 1, (int)numericUpDownIVSpDef.Value);
-                Pgf.SetRawDataInt(72, 1, (int)numericUpDownIVSpd.Value);
+                if (!isLoading)
+                {
+                    Pgf.SetRawDataInt(67, 1, (int)numericUpDownIVHP.Value);
+                    Pgf.SetRawDataInt(68, 1, (int)numericUpDownIVAtk.Value);
+                    Pgf.SetRawDataInt(69, 1, (int)numericUpDownIVDef.Value);
+                    Pgf.SetRawDataInt(70, 1, (int)numericUpDownIVSpAtk.Value);
+                    Pgf.SetRawDataInt(71, 1, (int)numericUpDownIVSpDef.Value);
+                    Pgf.SetRawDataInt(72, 1, (int)numericUpDownIVSpd.Value);
+                }
             }
             else
             {
@@ -969,16 +973,18 @@ namespace Pokemon_Mystery_Gift_Editor
                 numericUpDownIVSpAtk.IsEnabled = false;
                 numericUpDownIVSpDef.IsEnabled = false;
                 numericUpDownIVSpd.IsEnabled = false;
-                Pgf.SetRawDataInt(67, 1, 255);
-                Pgf.SetRawDataInt(68, 1, 255);
-                Pgf.SetRawDataInt(69, 1, 255);
-                Pgf.SetRawDataInt(70, 1, 255);
-                Pgf.SetRawDataInt(71, 1, 255);
-                Pgf.SetRawDataInt(72, 1, 255);
+                if (!isLoading)
+                {
+                    Pgf.SetRawDataInt(67, 1, 255);
+                    Pgf.SetRawDataInt(68, 1, 255);
+                    Pgf.SetRawDataInt(69, 1, 255);
+                    Pgf.SetRawDataInt(70, 1, 255);
+                    Pgf.SetRawDataInt(71, 1, 255);
+                    Pgf.SetRawDataInt(72, 1, 255);
+                }
             }
-            // This handler has no isLoading check, so it writes the IV bytes and raises
-            // ContentsChanged whenever the checkbox changes.
-            ContentsHaveChanged(sender, new RoutedEventArgs());
+            if (!isLoading)
+                ContentsHaveChanged(sender, new RoutedEventArgs());
         }
         // CONTROLS END
 

@@ -99,7 +99,7 @@ namespace Pokemon_Mystery_Gift_Editor
         /// </summary>
         public class Setting
         {
-            public Setting(object value, object defaultValue)
+            public Setting(object value, object defaultValue = null)
             {
                 // Array values go through the property setters, which serialize them into Value;
                 // any other type leaves Value null so getters fall back to DefaultValue.
@@ -119,13 +119,13 @@ namespace Pokemon_Mystery_Gift_Editor
                 {
                     BoolArrayArray = value as bool[][];
                 }
-                else if (value is Enums.GameType)
+                else if (value != null && value.GetType() == typeof(Enums.GameType[]))
                 {
-                    // The test checks for a single enum value but the cast expects an array, so a
-                    // lone GameType yields a null array and Value stays null.
+                    // Arrays of int-based enums pass each other's "is" test, so the exact type
+                    // decides which of the two is serialized.
                     GameTypeArray = value as Enums.GameType[];
                 }
-                else if (value is Enums.GameRegion)
+                else if (value != null && value.GetType() == typeof(Enums.GameRegion[]))
                 {
                     GameRegionArray = value as Enums.GameRegion[];
                 }
