@@ -26,7 +26,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             get
             {
-                string digits = new string(Text.Where(character => !char.IsWhiteSpace(character)).ToArray());
+                string digits = GetDigits();
                 byte[] data = (byte[])hexData.Clone();
                 for (int i = 0; i < data.Length && 2 * i + 2 <= digits.Length; i++)
                 {
@@ -39,9 +39,18 @@ namespace Pokemon_Mystery_Gift_Editor
             set
             {
                 hexData = (byte[])value.Clone();
+                // Text that already reads as these bytes is left as typed, so typing into it does
+                // not move the caret.
+                if (GetDigits().Length == 2 * hexData.Length && Functions.ByteEquals(HexData, hexData))
+                    return;
                 Text = string.Join("\r\n", Enumerable.Range(0, (hexData.Length + 7) / 8)
                     .Select(line => string.Join(" ", hexData.Skip(8 * line).Take(8).Select(data => data.ToString("X2")))));
             }
+        }
+
+        private string GetDigits()
+        {
+            return new string(Text.Where(character => !char.IsWhiteSpace(character)).ToArray());
         }
     }
 }
