@@ -65,5 +65,25 @@ namespace Pokemon_Mystery_Gift_Editor
             codes[count] = 0xFFFF;
             return codes;
         }
+    
+        /// <summary>
+        /// Reads count 16-bit little-endian codes from offset.
+        /// </summary>
+        internal static int[] ReadCodes(byte[] data, int offset, int count)
+        {
+            return Enumerable.Range(0, count).Select(i => (int)BitConverter.ToUInt16(data, offset + 2 * i)).ToArray();
+        }
+
+        /// <summary>
+        /// Writes the codes as 16-bit little-endian words from offset.
+        /// </summary>
+        internal static void WriteCodes(byte[] data, int offset, IEnumerable<int> codes)
+        {
+            int i = 0;
+            foreach (int code in codes)
+            {
+                BitConverter.GetBytes((ushort)code).CopyTo(data, offset + 2 * i++);
+            }
+        }
     }
 }

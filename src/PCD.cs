@@ -110,16 +110,16 @@ namespace Pokemon_Mystery_Gift_Editor
         /// </summary>
         public string CardTitle
         {
-            get { return Characters.GetString(GetCodes(_PCD_Title, _PCD_Title_Length)); }
-            set { SetCodes(_PCD_Title, Characters.GetCodes(value, _PCD_Title_Length, 0xFFFF)); }
+            get { return Characters.GetString(Characters.ReadCodes(rawData, _PCD_Title, _PCD_Title_Length)); }
+            set { Characters.WriteCodes(rawData, _PCD_Title, Characters.GetCodes(value, _PCD_Title_Length, 0xFFFF)); }
         }
         /// <summary>
         /// As the title; "\r\n" is stored as a line break. Up to 249 characters.
         /// </summary>
         public string CardComment
         {
-            get { return Characters.GetString(GetCodes(_PCD_Comment, _PCD_Comment_Length)); }
-            set { SetCodes(_PCD_Comment, Characters.GetCodes(value, _PCD_Comment_Length, 0xFFFF)); }
+            get { return Characters.GetString(Characters.ReadCodes(rawData, _PCD_Comment, _PCD_Comment_Length)); }
+            set { Characters.WriteCodes(rawData, _PCD_Comment, Characters.GetCodes(value, _PCD_Comment_Length, 0xFFFF)); }
         }
         public int Icon1
         {
@@ -209,17 +209,6 @@ namespace Pokemon_Mystery_Gift_Editor
         private void SetUInt16(int offset, int value)
         {
             BitConverter.GetBytes((ushort)value).CopyTo(rawData, offset);
-        }
-        private int[] GetCodes(int offset, int length)
-        {
-            return Enumerable.Range(0, length).Select(i => GetUInt16(offset + 2 * i)).ToArray();
-        }
-        private void SetCodes(int offset, int[] codes)
-        {
-            for (int i = 0; i < codes.Length; i++)
-            {
-                SetUInt16(offset + 2 * i, codes[i]);
-            }
         }
         #endregion
     }

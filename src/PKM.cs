@@ -150,8 +150,8 @@ namespace Pokemon_Mystery_Gift_Editor
         /// </summary>
         public int[] NicknameBytes
         {
-            get { return GetCodes(_PKM_Nickname, _PKM_Nickname_Length); }
-            set { SetCodes(_PKM_Nickname, _PKM_Nickname_Length, value); }
+            get { return Characters.ReadCodes(this.data, _PKM_Nickname, _PKM_Nickname_Length); }
+            set { Characters.WriteCodes(this.data, _PKM_Nickname, value.Take(_PKM_Nickname_Length)); }
         }
         public string OTName
         {
@@ -159,8 +159,8 @@ namespace Pokemon_Mystery_Gift_Editor
         }
         public int[] OTNameBytes
         {
-            get { return GetCodes(_PKM_OTName, _PKM_OTName_Length); }
-            set { SetCodes(_PKM_OTName, _PKM_OTName_Length, value); }
+            get { return Characters.ReadCodes(this.data, _PKM_OTName, _PKM_OTName_Length); }
+            set { Characters.WriteCodes(this.data, _PKM_OTName, value.Take(_PKM_OTName_Length)); }
         }
         /// <summary>
         /// Bit 31 of the IV word.
@@ -257,17 +257,6 @@ namespace Pokemon_Mystery_Gift_Editor
         private void SetUInt16(int offset, ushort value)
         {
             BitConverter.GetBytes(value).CopyTo(this.data, offset);
-        }
-        private int[] GetCodes(int offset, int length)
-        {
-            return Enumerable.Range(0, length).Select(i => (int)GetUInt16(offset + 2 * i)).ToArray();
-        }
-        private void SetCodes(int offset, int length, int[] codes)
-        {
-            for (int i = 0; i < length && i < codes.Length; i++)
-            {
-                SetUInt16(offset + 2 * i, (ushort)codes[i]);
-            }
         }
         private static bool IsEmpty(byte[] data)
         {
