@@ -16,7 +16,7 @@ namespace Pokemon_Mystery_Gift_Editor
         public static readonly Dictionary<int, char> CharTable = new Dictionary<int, char>();
         /// <summary>
         /// Character to code. ♂ and ♀ have a full-width and a half-width code; the half-width one,
-        /// which comes later in the table, is kept.
+        /// which comes later in the table, is kept. ' and " type the codes of ’ and ”.
         /// </summary>
         public static readonly Dictionary<char, int> CharTable2 = new Dictionary<char, int>();
 
@@ -28,6 +28,8 @@ namespace Pokemon_Mystery_Gift_Editor
                 CharTable[code] = row[1][0];
                 CharTable2[row[1][0]] = code;
             }
+            CharTable2['\''] = CharTable2['’'];
+            CharTable2['"'] = CharTable2['”'];
         }
 
         /// <summary>

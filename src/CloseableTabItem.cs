@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Pokemon_Mystery_Gift_Editor
 {
@@ -41,8 +42,19 @@ namespace Pokemon_Mystery_Gift_Editor
         private void closeButton_Click( object sender, RoutedEventArgs e )
         {
             // The tab is given as source so handlers higher in the tree know which tab to remove;
-            // the tab does not remove itself.
+            // the tab does not remove itself. It is selected first, so a save prompt saves this tab.
+            this.IsSelected = true;
             this.RaiseEvent( new RoutedEventArgs( CloseTabEvent, this ) );
+        }
+        protected override void OnMouseDown( MouseButtonEventArgs e )
+        {
+            // A middle click closes the tab (handled by its MouseDown handlers, which run after
+            // this): select it first, as for the close button.
+            if( e.ChangedButton == MouseButton.Middle )
+            {
+                this.IsSelected = true;
+            }
+            base.OnMouseDown( e );
         }
 
         #endregion

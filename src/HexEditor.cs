@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Pokemon_Mystery_Gift_Editor
 {
@@ -46,6 +47,34 @@ namespace Pokemon_Mystery_Gift_Editor
                 Text = string.Join("\r\n", Enumerable.Range(0, (hexData.Length + 7) / 8)
                     .Select(line => string.Join(" ", hexData.Skip(8 * line).Take(8).Select(data => data.ToString("X2")))));
             }
+        }
+
+        /// <summary>
+        /// Typing overwrites: a hex digit replaces the digit at the caret (or the next one after
+        /// spaces and line breaks), so every other byte keeps its place. Other characters are
+        /// not taken.
+        /// </summary>
+        protected override void OnPreviewTextInput(TextCompositionEventArgs e)
+        {
+            e.Handled = true;
+            int index = SelectionStart;
+            while (index < Text.Length && char.IsWhiteSpace(Text[index]))
+                index++;
+            if (e.Text.Length != 1 || !Uri.IsHexDigit(e.Text[0]) || index >= Text.Length)
+                return;
+            Text = Text.Substring(0, index) + char.ToUpperInvariant(e.Text[0]) + Text.Substring(index + 1);
+            SelectionStart = index + 1;
+        }
+
+        /// <summary>
+        /// Deleting a digit would shift every later byte, so Backspace and Delete are not taken.
+        /// </summary>
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            if (e.Key == Key.Back || e.Key == Key.Delete)
+                e.Handled = true;
+            else
+                base.OnPreviewKeyDown(e);
         }
 
         private string GetDigits()

@@ -171,8 +171,8 @@ namespace Pokemon_Mystery_Gift_Editor
                     Settings.SetSetting("CustomStyles", new Settings.Setting(this.checkBoxEnableStyles.IsChecked.GetValueOrDefault() && this.checkBoxEnableStyles.IsChecked.HasValue ? "1" : "0"));
                     Settings.SetSetting("AdvancedEditing", new Settings.Setting(this.checkBoxEnableAdvancedEditing.IsChecked.GetValueOrDefault() && this.checkBoxEnableAdvancedEditing.IsChecked.HasValue ? "1" : "0"));
                     Settings.SetSetting("WindowMaximized", new Settings.Setting((this.WindowState == WindowState.Maximized ? "1" : "0")));
-                    Settings.SetSetting("WindowWidth", new Settings.Setting(this.Width.ToString()));
-                    Settings.SetSetting("WindowHeight", new Settings.Setting(this.Height.ToString()));
+                    Settings.SetSetting("WindowWidth", new Settings.Setting(Convert.ToInt32(this.Width).ToString()));
+                    Settings.SetSetting("WindowHeight", new Settings.Setting(Convert.ToInt32(this.Height).ToString()));
                     Settings.WriteSettings();
                 }
                 catch (UnauthorizedAccessException)
@@ -416,7 +416,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 {
                     this.buttonSave.IsEnabled = true;
                     this.buttonSaveAs.IsEnabled = true;
-                    this.buttonARExport.IsEnabled = true;
+                    this.buttonARExport.IsEnabled = !(file is SAV) || ((file as SAV).GameType != Enums.GameType.BlackWhite);
                 }
                 else if ((this.tabControlMysteryGifts.SelectedIndex >= 1) && ((file is PGF) || (file is PGA)))
                 {

@@ -32,7 +32,7 @@ namespace Pokemon_Mystery_Gift_Editor
         const uint _PCD_AR_DP_OffsetMem2 = 0x4;
         const uint _PCD_AR_DP_Active_Offset_Start = 0xAA3C + 0x4 * 8;
         const uint _PCD_AR_DP_Active = 0xEDB88320;
-        const uint _PCD_AR_DP_Offset_Start = 0xAE88;
+        const uint _PCD_AR_DP_Offset_Start = 0xB288;
         const uint _PCD_AR_Pt_Offset_Start = 0xBDF4;
         const uint _PCD_AR_HGSS_Offset_Start = 0xA66C;
         const string _PCD_AR_End = "D2000000 00000000";

@@ -238,10 +238,10 @@ namespace Pokemon_Mystery_Gift_Editor
         }
 
         /// <summary>
-        /// Checking stores 1 and unchecking stores 0. Values above 1 can be set only through the
-        /// spinner.
+        /// Checking stores 1 and unchecking stores 0, unless the value already agrees with the box
+        /// (it was set through the spinner). Values above 1 can be set only through the spinner.
         /// </summary>
-        private void checkBoxCardDetails_CheckedChanged(object sender, RoutedEventArgs e) { numericUpDownCardDetails.Value = (checkBoxCardDetails.IsChecked ?? false && checkBoxCardDetails.IsChecked != null) ? 1 : 0; }
+        private void checkBoxCardDetails_CheckedChanged(object sender, RoutedEventArgs e) { if ((checkBoxCardDetails.IsChecked == true) != (numericUpDownCardDetails.Value >= 1)) numericUpDownCardDetails.Value = (checkBoxCardDetails.IsChecked ?? false && checkBoxCardDetails.IsChecked != null) ? 1 : 0; }
 
         private void numericUpDownCardDetails_ValueChanged(object sender, EventArgs e)
         {

@@ -131,7 +131,7 @@ namespace Pokemon_Mystery_Gift_Editor
             numericUpDownGiftLevel.Value = Pgf.GetRawDataUInt(91, 1);
             numericUpDownPID.Value = Pgf.GetRawDataUInt(8, 4);
             numericUpDownOTID.Value = Pgf.GetRawDataUInt(0, 2);
-            numericUpDownOTSID.Value = Pgf.GetRawDataUInt(2, 1);
+            numericUpDownOTSID.Value = Pgf.GetRawDataUInt(2, 2);
             textBoxOTName.Text = Pgf.GetRawDataString(74, 16);
             numericUpDownOTGender.Value = Pgf.GetRawDataUInt(90, 1);
             UpdateComboBoxSelectedItem(comboBoxOTGender, PGF.OTGenders, (int)numericUpDownOTGender.Value);
@@ -143,7 +143,7 @@ namespace Pokemon_Mystery_Gift_Editor
             numericUpDownMove3.Value = Pgf.GetRawDataUInt(22, 2);
             numericUpDownMove4.Value = Pgf.GetRawDataUInt(24, 2);
 
-            numericUpDownLevelMet.Value = Pgf.GetRawDataUInt(12, 1);
+            numericUpDownLevelMet.Value = Pgf.GetRawDataUInt(60, 1);
             numericUpDownLocationMet.Value = Pgf.GetRawDataUInt(58, 2);
             UpdateComboBoxSelectedItem(comboBoxLocationMet, PGF.Locations, (int)numericUpDownLocationMet.Value);
             numericUpDownLocationEggMet.Value = Pgf.GetRawDataUInt(56, 2);
@@ -696,7 +696,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             if (!isLoading)
             {
-                Pgf.SetRawDataInt(2, 1, (int)numericUpDownOTSID.Value);
+                Pgf.SetRawDataInt(2, 2, (int)numericUpDownOTSID.Value);
                 ContentsHaveChanged(sender, new RoutedEventArgs());
             }
         }
@@ -794,7 +794,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             if (!isLoading)
             {
-                Pgf.SetRawDataInt(12, 1, (int)numericUpDownLevelMet.Value);
+                Pgf.SetRawDataInt(60, 1, (int)numericUpDownLevelMet.Value);
                 ContentsHaveChanged(sender, new RoutedEventArgs());
             }
         }
@@ -1101,14 +1101,15 @@ namespace Pokemon_Mystery_Gift_Editor
         #region Hex Editor
         private void hexEditor_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // This skips changes this control pushes itself from ContentsHaveChanged. Only edits
-            // typed into the hex view get through.
-            if (!isUpdatingHexEditor)
+            // This skips changes this control pushes itself from ContentsHaveChanged or ReloadGUI.
+            // Only edits typed into the hex view get through.
+            if (!isUpdatingHexEditor && !isLoading)
             {
                 // A text edit in the hex view replaces the whole record from its contents. The
                 // form is then redrawn so every field matches the new bytes.
                 pgf.SetPGF(hexEditor.HexData);
                 ReloadGUI();
+                ContentsHaveChanged(sender, new RoutedEventArgs());
             }
         }
         #endregion

@@ -59,7 +59,7 @@ namespace Pokemon_Mystery_Gift_Editor
             numericUpDownGiftCardNumber.Value = Pgt.WonderCardNumber;
             checkBoxGiftActive.IsChecked = pgt.Active;
 
-            // Setting the box here fires checkBoxGiftDetails_CheckedChanged, which forces the
+            // Setting the box here fires checkBoxGiftDetails_CheckedChanged, which may force the
             // number to 1 or 0. So line 80 must come after it: a Value of 5 first becomes 1, then
             // is restored to 5.
             if (Pgt.Value >= 1)
@@ -194,7 +194,9 @@ namespace Pokemon_Mystery_Gift_Editor
         /// </summary>
         private void checkBoxGiftDetails_CheckedChanged(object sender, RoutedEventArgs e)
         {
-            numericUpDownGiftDetails.Value = checkBoxGiftDetails.IsChecked == true ? 1 : 0;
+            // Only a click makes the box and the value disagree; a typed value that ticked the box is kept.
+            if ((checkBoxGiftDetails.IsChecked == true) != (numericUpDownGiftDetails.Value >= 1))
+                numericUpDownGiftDetails.Value = checkBoxGiftDetails.IsChecked == true ? 1 : 0;
         }
         private void numericUpDownGiftDetails_ValueChanged(object sender, EventArgs e)
         {

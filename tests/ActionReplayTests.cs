@@ -42,7 +42,7 @@ namespace Pokemon_Mystery_Gift_Editor.Tests
 
             Assert.Contains("!!!Pokemon Diamond (U)\r\n!!ADAE 636791C0\r\n\r\n::Gift 1: Item: Master Ball\r\n94000130 FFFB0000\r\nB21C4D28 00000000\r\nB0000004 00000000\r\n0000AA3C EDB88320\r\nE000AA68 00000104\r\n00000003 00000001\r\n", text);
             Assert.Contains("::Gift 8: Item: Master Ball\r\n94000130 FFFB0000\r\nB21C4D28 00000000\r\nB0000004 00000000\r\n0000AA58 00000000\r\nE000B184 00000104\r\n", text);
-            Assert.Contains("::Card 3: None\r\n94000130 FFFB0000\r\nB21C4D28 00000000\r\nB0000004 00000000\r\n0000AA64 00000000\r\nE000B538 00000358\r\n", text);
+            Assert.Contains("::Card 3: None\r\n94000130 FFFB0000\r\nB21C4D28 00000000\r\nB0000004 00000000\r\n0000AA64 00000000\r\nE000B938 00000358\r\n", text);
             Assert.Contains("!!!Pokemon HeartGold (K)\r\n!!IPKK 650745AD\r\n", text);
             Assert.Contains("!!!My Platinum\r\n!!CPUE 11111111\r\n\r\n::Gift 1: Item: Master Ball\r\n94000130 FFFB0000\r\nB2101D40 00000000\r\nE000B5D4 00000104\r\n", text);
             Assert.DoesNotContain("Unticked Diamond", text);

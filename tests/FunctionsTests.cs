@@ -87,6 +87,8 @@ namespace Pokemon_Mystery_Gift_Editor.Tests
             Assert.Equal(0x1BC, Characters.CharTable2['♀']);
             Assert.Equal(0x1DE, Characters.CharTable2[' ']);
             Assert.Equal(0x1B3, Characters.CharTable2['’']);
+            Assert.Equal(0x1B3, Characters.CharTable2['\'']);
+            Assert.Equal(0x1B5, Characters.CharTable2['"']);
             Assert.Equal('A', Characters.CharTable[Characters.CharTable2['A']]);
         }
 

@@ -107,7 +107,7 @@ namespace Pokemon_Mystery_Gift_Editor.Tests
         }
 
         [Theory]
-        [InlineData(Enums.GameType.DiamondPearl, "B21C4D28 00000000\r\nB0000004 00000000\r\n0000AA60 EDB88320\r\nE000B1E0 00000358\r\n")]
+        [InlineData(Enums.GameType.DiamondPearl, "B21C4D28 00000000\r\nB0000004 00000000\r\n0000AA60 EDB88320\r\nE000B5E0 00000358\r\n")]
         [InlineData(Enums.GameType.Platinum, "B21C4D28 00000000\r\nE000C14C 00000358\r\n")]
         [InlineData(Enums.GameType.HeartGoldSoulSilver, "B21C4D28 00000000\r\nE000A9C4 00000358\r\n")]
         public void CardCodeHasTheSlotAddressesAndTheCardData(Enums.GameType game, string head)
