@@ -134,8 +134,8 @@ namespace Pokemon_Mystery_Gift_Editor
             "IPGK CE5CB206"
 		};
         /// <summary>
-        /// Diamond and Pearl share this table. A zero entry means no offset is known, and
-        /// GeneratedRAW refuses such an edition.
+        /// Diamond and Pearl share this table. A zero entry means no offset is known: GeneratedRAW
+        /// refuses such an edition, and GeneratedXML and GeneratedTXT leave it out.
         /// </summary>
         public static readonly uint[] _DP_MemOffset = new uint[]
 		{
@@ -340,8 +340,9 @@ namespace Pokemon_Mystery_Gift_Editor
                             nonNamesCount++;
                         }
                         // Flags are indexed by position among non-empty names. Every name in the
-                        // tables is non-empty, so that position equals ii.
-                        if (!this.GameTypes[i][ii - nonNamesCount] || names[ii].Length == 0)
+                        // tables is non-empty, so that position equals ii. An edition with no known
+                        // offset is left out, as GeneratedRAW refuses it.
+                        if (!this.GameTypes[i][ii - nonNamesCount] || names[ii].Length == 0 || offsets[ii] == 0x00000000)
                         {
                             continue;
                         }
@@ -447,7 +448,7 @@ namespace Pokemon_Mystery_Gift_Editor
                         {
                             nonNamesCount++;
                         }
-                        if (!this.GameTypes[i][ii - nonNamesCount] || names[ii].Length == 0)
+                        if (!this.GameTypes[i][ii - nonNamesCount] || names[ii].Length == 0 || offsets[ii] == 0x00000000)
                         {
                             continue;
                         }

@@ -215,7 +215,7 @@ namespace Pokemon_Mystery_Gift_Editor
             PGF[] allPGFs = new PGF[12];
             for (int i = 0; i < allPGFs.Length; i++)
             {
-                allPGFs[i] = new PGF(this.GetRawData(_PGA_PGF1 + (i * 204), 204));
+                allPGFs[i] = this.GetPGF(i);
             }
             return allPGFs;
         }
@@ -296,7 +296,8 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             byte[] encryptedData = new byte[this.rawDataDecrypted.Length];
             this.rawDataDecrypted.CopyTo(encryptedData, 0);
-            PRNG prng = new PRNG(this.Seed);
+            // The seed comes from the working copy, whose footer is the one written below.
+            PRNG prng = new PRNG(BitConverter.ToUInt32(this.rawDataDecrypted, _PGA_Footer_Seed));
             for (int x = 0; x < (_PGA_Length - 8); x += 2)
             {
                 ushort val = BitConverter.ToUInt16(new byte[] { encryptedData[x], encryptedData[x + 1] }, 0);

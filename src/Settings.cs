@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Pokemon_Mystery_Gift_Editor
 {
@@ -51,9 +52,9 @@ namespace Pokemon_Mystery_Gift_Editor
             {
                 if (currentSettings[key] != null)
                 {
-                    // Undoes the escaping from SetSetting so callers get real line breaks back,
-                    // e.g. stored "a\nb" as backslash-n returns a two-line string.
-                    return new Setting(currentSettings[key].Replace("\\n", "\n").Replace("\\r", "\r"), defaultValue);
+                    // Undoes the escaping from SetSetting so callers get real line breaks and
+                    // backslashes back, e.g. stored "a\nb" as backslash-n returns a two-line string.
+                    return new Setting(Regex.Replace(currentSettings[key], @"\\([\\nr])", match => match.Groups[1].Value == "n" ? "\n" : (match.Groups[1].Value == "r" ? "\r" : "\\")), defaultValue);
                 }
                 else
                 {
@@ -72,8 +73,8 @@ namespace Pokemon_Mystery_Gift_Editor
                 if (value.Value != null)
                 {
                     // Line breaks are escaped as backslash-n and backslash-r so one setting never
-                    // spans several ini lines.
-                    currentSettings[key] = value.Value.Replace("\n", "\\n").Replace("\r", "\\r");
+                    // spans several ini lines; a backslash itself is doubled.
+                    currentSettings[key] = value.Value.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r");
                 }
                 else
                 {
@@ -84,7 +85,7 @@ namespace Pokemon_Mystery_Gift_Editor
             {
                 if (value.Value != null)
                 {
-                    currentSettings.Add(key, value.Value.Replace("\n", "\\n").Replace("\r", "\\r"));
+                    currentSettings.Add(key, value.Value.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r"));
                 }
                 else
                 {

@@ -21,13 +21,17 @@ namespace Pokemon_Mystery_Gift_Editor.Tests
         }
 
         /// <summary>
-        /// As ARDSExport's export: North American Diamond and Korean HeartGold ticked, the first of
-        /// two custom IDs ticked.
+        /// As ARDSExport's export: North American Diamond and European HeartGold ticked, the first
+        /// of two custom IDs ticked. Diamond index 2, Korean Platinum and Korean HeartGold, which
+        /// have no offset, are ticked too and left out.
         /// </summary>
         private static ActionReplay Export()
         {
             bool[][] selected = Enumerable.Range(0, 5).Select(i => new bool[9]).Concat(new bool[][] { new bool[] { true, false } }).ToArray();
             selected[0][1] = true;
+            selected[0][2] = true;
+            selected[2][8] = true;
+            selected[3][3] = true;
             selected[3][8] = true;
             return new ActionReplay(Gifts(), Cards(), selected,
                 new Enums.GameType[] { Enums.GameType.Platinum, Enums.GameType.DiamondPearl },
@@ -43,7 +47,7 @@ namespace Pokemon_Mystery_Gift_Editor.Tests
             Assert.Contains("!!!Pokemon Diamond (U)\r\n!!ADAE 636791C0\r\n\r\n::Gift 1: Item: Master Ball\r\n94000130 FFFB0000\r\nB21C4D28 00000000\r\nB0000004 00000000\r\n0000AA3C EDB88320\r\nE000AA68 00000104\r\n00000003 00000001\r\n", text);
             Assert.Contains("::Gift 8: Item: Master Ball\r\n94000130 FFFB0000\r\nB21C4D28 00000000\r\nB0000004 00000000\r\n0000AA58 00000000\r\nE000B184 00000104\r\n", text);
             Assert.Contains("::Card 3: None\r\n94000130 FFFB0000\r\nB21C4D28 00000000\r\nB0000004 00000000\r\n0000AA64 00000000\r\nE000B938 00000358\r\n", text);
-            Assert.Contains("!!!Pokemon HeartGold (K)\r\n!!IPKK 650745AD\r\n", text);
+            Assert.Contains("!!!Pokemon HeartGold (E)\r\n!!IPKE AD102382\r\n", text);
             Assert.Contains("!!!My Platinum\r\n!!CPUE 11111111\r\n\r\n::Gift 1: Item: Master Ball\r\n94000130 FFFB0000\r\nB2101D40 00000000\r\nE000B5D4 00000104\r\n", text);
             Assert.DoesNotContain("Unticked Diamond", text);
             Assert.DoesNotContain("(J)", text);
@@ -56,7 +60,7 @@ namespace Pokemon_Mystery_Gift_Editor.Tests
             XDocument xml = XDocument.Parse(Export().GeneratedXML);
 
             string[] games = xml.Root.Elements("game").Select(game => game.Element("name").Value).ToArray();
-            Assert.Equal(new string[] { "Pokemon Diamond (U)", "Pokemon HeartGold (K)", "My Platinum" }, games);
+            Assert.Equal(new string[] { "Pokemon Diamond (U)", "Pokemon HeartGold (E)", "My Platinum" }, games);
             XElement custom = xml.Root.Elements("game").Last();
             Assert.Equal("CPUE 11111111", custom.Element("gameid").Value);
             Assert.Equal(11, custom.Elements("cheat").Count());

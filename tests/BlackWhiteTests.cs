@@ -74,6 +74,8 @@ namespace Pokemon_Mystery_Gift_Editor.Tests
         {
             // As MainWindow.LoadNewPGA and PGAControl's add, delete and import do.
             PGA pga = new PGA(TestData.Album(19, 3, "Old card", 0xCAFEBABE), false);
+            Assert.Equal("Old card", new PGA(pga.GetRawData(0, PGA._PGA_Length), true).GetPGF(3).Name);
+            Assert.Equal("Old card", pga.GetPGFs()[3].Name);
             Assert.Equal(new ushort[] { 19 }, pga.UsedWonderCardIDs);
             Assert.Equal("Old card", pga.GetPGF(3).Name);
 
