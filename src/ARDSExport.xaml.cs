@@ -653,11 +653,11 @@ namespace Pokemon_Mystery_Gift_Editor
                 for (int i = 0; i < selectedGiftsAndCards.Length - 1; i++)
                 {
                     bool setEgg = false;
-                    // The flag is set when the activate box is disabled, when it is checked for
-                    // DiamondPearl, or when the game is neither DiamondPearl nor
-                    // HeartGoldSoulSilver. It is set only for slots holding a gift.
+                    // The flag is set when the activate box is disabled, when it is checked, or
+                    // when the game is neither DiamondPearl nor HeartGoldSoulSilver, as in the
+                    // preview. It is set only for slots holding a gift.
                     if (((CheckBox)stackPanelGiftsAndCards.Children[selectedGiftsAndCards.Length - 1]).IsEnabled == false
-                        || (selectedGiftsAndCards[selectedGiftsAndCards.Length - 1] && gameType == GameType.DiamondPearl)
+                        || selectedGiftsAndCards[selectedGiftsAndCards.Length - 1]
                         || (gameType != GameType.DiamondPearl && gameType != GameType.HeartGoldSoulSilver))
                     {
                         if ((i < 8 && PGTs != null && PGTs[i].GiftType != GiftType.None)

@@ -77,6 +77,8 @@ namespace Pokemon_Mystery_Gift_Editor
                         this.IsPortable = false;
                     else
                         this.IsPortable = true;
+                    if (rKey != null)
+                        rKey.Close();
                 }
                 else
                     this.IsPortable = true;
@@ -87,8 +89,8 @@ namespace Pokemon_Mystery_Gift_Editor
                 this.checkBoxEnableAdvancedEditing.IsChecked = Settings.GetSetting("AdvancedEditing", "1").Value == "1";
                 if (Settings.GetSetting("WindowMaximized", "0").Value == "1")
                     this.WindowState = WindowState.Maximized;
-                this.Width = Convert.ToInt32(Settings.GetSetting("WindowWidth", this.Width.ToString()).Value);
-                this.Height = Convert.ToInt32(Settings.GetSetting("WindowHeight", this.Height.ToString()).Value);
+                this.Width = Convert.ToDouble(Settings.GetSetting("WindowWidth", this.Width.ToString()).Value);
+                this.Height = Convert.ToDouble(Settings.GetSetting("WindowHeight", this.Height.ToString()).Value);
 
                 if ((Environment.OSVersion.Version.Major <= 5) && (Settings.GetSetting("SuppressOSWarning", "0").Value == "0") && (MessageBox.Show(this, "You're using Windows XP or 2003, these operating systems are outdated.\r\nPlease keep in mind that this application has been designed for Windows Vista or higher.\r\n\r\nThe program can be executed, but some display errors may occur.\r\nPlease don't report these errors; if, however, there's a huge error somewhere which prevents the application from working, don't hesitate to report such error.\r\nI cannot guarantee that I'm able to fix it, so please consider updating to the newest Windows version or try to disable the custom styles.\r\n\r\nDo you want to suppress this warning at next start-up?", "Operating System Warning!", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes))
                     Settings.SetSetting("SuppressOSWarning", new Settings.Setting("1"));
@@ -202,6 +204,9 @@ namespace Pokemon_Mystery_Gift_Editor
                         case ".pgf":
                         case ".pga":
                         case ".sav":
+                        case ".dsv":
+                        case ".dat":
+                        case ".0":
                             {
                                 e.Effects = DragDropEffects.Move;
                                 return;

@@ -136,6 +136,10 @@ namespace Pokemon_Mystery_Gift_Editor
                 if (i < textBoxText.Text.Length)
                 {
                     char c = Convert.ToChar(textBoxText.Text[i]);
+                    // A character missing from the table is stored as '?', as codes missing from
+                    // it are shown.
+                    if (!Characters.CharTable2.ContainsKey(c))
+                        c = '?';
                     // Swap the two bytes of the table value here because the split below puts the
                     // high half into the "a" box. The net effect is that "a" holds the low byte
                     // and "b" the high byte. For example, a table value of 0x0123 becomes 0x2301,

@@ -247,7 +247,7 @@ namespace Pokemon_Mystery_Gift_Editor
             {
                 UpdateEditText();
             }
-            catch (FormatException)
+            catch (Exception exception) when (exception is FormatException || exception is OverflowException)
             {
                 Text = oldText;
                 MessageBeep(MessageBeepType.Ok);
@@ -266,9 +266,9 @@ namespace Pokemon_Mystery_Gift_Editor
                 var old = this.value;
                 this.value = value;
 
-                // Text is written as a truncated integer, dropping decimals, then UpdateEditText
-                // reparses and reformats it with the configured decimals.
-                Text = hexadecimal ? ((long)Value).ToString("X") : ((long)Value).ToString();
+                // Text is written as a truncated integer unless decimals are shown, then
+                // UpdateEditText reparses and reformats it with the configured decimals.
+                Text = hexadecimal ? ((long)Value).ToString("X") : (decimalCount > 0 ? Value.ToString() : ((long)Value).ToString());
                 UpdateEditText();
                 // Compares with the raw value before clamping, so an event can fire here and again
                 // from UpdateEditText.
@@ -387,9 +387,11 @@ namespace Pokemon_Mystery_Gift_Editor
             {
                 Text = ((long)Value).ToString("X");
                 // Left-pads hex with zeros to MinTextWidth, e.g. value 26 with width 4 shows
-                // "001A". This path returns without raising ValueChanged.
+                // "001A".
                 while (minTextWidth > Text.Length)
                     Text = "0" + Text;
+                if (oldValue != Value)
+                    OnValueChanged(EventArgs.Empty);
                 return;
             }
             if (thousandSeparator)

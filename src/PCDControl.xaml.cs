@@ -76,7 +76,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             this.isLoading = true;
 
-            if ((int)this.pcd.GiftType > comboBoxCardType.Items.Count)
+            if ((int)this.pcd.GiftType >= comboBoxCardType.Items.Count)
                 comboBoxCardType.SelectedIndex = comboBoxCardType.Items.Count - 1;
             else
                 comboBoxCardType.SelectedIndex = (int)this.pcd.GiftType;
@@ -207,9 +207,10 @@ namespace Pokemon_Mystery_Gift_Editor
         /// <summary>
         /// The combo box and the type spinner drive each other. For a listed type, a new selection
         /// sets the spinner, and its handler sets SelectedIndex back to the same index. WPF raises
-        /// no SelectionChanged for an unchanged index, so the round trip stops there.
+        /// no SelectionChanged for an unchanged index, so the round trip stops there. A type past
+        /// the list selects the last entry and is kept.
         /// </summary>
-        private void comboBoxCardType_SelectionChanged(object sender, SelectionChangedEventArgs e) { numericUpDownCardType.Value = comboBoxCardType.SelectedIndex; }
+        private void comboBoxCardType_SelectionChanged(object sender, SelectionChangedEventArgs e) { if (comboBoxCardType.SelectedIndex < comboBoxCardType.Items.Count - 1 || numericUpDownCardType.Value < comboBoxCardType.Items.Count) numericUpDownCardType.Value = comboBoxCardType.SelectedIndex; }
 
         private void numericUpDownCardType_ValueChanged(object sender, EventArgs e)
         {
@@ -734,9 +735,8 @@ namespace Pokemon_Mystery_Gift_Editor
                         ImageData = Functions.RemoveChunkFromPngImage(ImageData, "zTXt");
 
                         // FileMode.Create overwrites an existing file.
-                        System.IO.Stream stream = System.IO.File.Open(sfd.FileName, System.IO.FileMode.Create);
-                        stream.Write(ImageData, 0, ImageData.Length);
-                        stream.Close();
+                        using (System.IO.Stream stream = System.IO.File.Open(sfd.FileName, System.IO.FileMode.Create))
+                            stream.Write(ImageData, 0, ImageData.Length);
                         msImage.Close();
                         break;
                     case 7:

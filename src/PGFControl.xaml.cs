@@ -587,7 +587,17 @@ namespace Pokemon_Mystery_Gift_Editor
             if (!isLoading)
             {
                 // The nickname takes up to 22 bytes from offset 30.
-                Pgf.SetRawDataString(30, 22, textBoxNickname.Text);
+                // Text with characters that cannot be stored is refused, as for the card title.
+                try
+                {
+                    Pgf.SetRawDataString(30, 22, textBoxNickname.Text);
+                }
+                catch (InvalidCharactersException icEx)
+                {
+                    System.Windows.Forms.MessageBox.Show(string.Format("There are some invalid characters in the Nickname.\r\n" +
+                                                  "Please replace the following characters, otherwise the changes won't be saved: {0}.",
+                                                  icEx.ProperInvalidCharacters), "Invalid characters", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                }
                 ContentsHaveChanged(sender, new RoutedEventArgs());
             }
         }
@@ -708,7 +718,17 @@ namespace Pokemon_Mystery_Gift_Editor
             if (!isLoading)
             {
                 // The OT name takes up to 16 bytes from offset 74.
-                Pgf.SetRawDataString(74, 16, textBoxOTName.Text);
+                // Text with characters that cannot be stored is refused, as for the card title.
+                try
+                {
+                    Pgf.SetRawDataString(74, 16, textBoxOTName.Text);
+                }
+                catch (InvalidCharactersException icEx)
+                {
+                    System.Windows.Forms.MessageBox.Show(string.Format("There are some invalid characters in the OT Name.\r\n" +
+                                                  "Please replace the following characters, otherwise the changes won't be saved: {0}.",
+                                                  icEx.ProperInvalidCharacters), "Invalid characters", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                }
                 ContentsHaveChanged(sender, new RoutedEventArgs());
             }
         }

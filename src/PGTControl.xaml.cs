@@ -50,7 +50,7 @@ namespace Pokemon_Mystery_Gift_Editor
 
             // A type number past the list falls back to the last entry, which stands for unknown
             // types.
-            if ((int)Pgt.GiftType > comboBoxGiftType.Items.Count)
+            if ((int)Pgt.GiftType >= comboBoxGiftType.Items.Count)
                 comboBoxGiftType.SelectedIndex = comboBoxGiftType.Items.Count - 1;
             else
                 comboBoxGiftType.SelectedIndex = (int)Pgt.GiftType;
@@ -160,11 +160,13 @@ namespace Pokemon_Mystery_Gift_Editor
         }
 
         /// <summary>
-        /// The list index is the gift type number.
+        /// The list index is the gift type number. A type past the list selects the last entry and
+        /// is kept.
         /// </summary>
         private void comboBoxGiftType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            numericUpDownGiftType.Value = comboBoxGiftType.SelectedIndex;
+            if (comboBoxGiftType.SelectedIndex < comboBoxGiftType.Items.Count - 1 || numericUpDownGiftType.Value < comboBoxGiftType.Items.Count)
+                numericUpDownGiftType.Value = comboBoxGiftType.SelectedIndex;
         }
         private void numericUpDownGiftType_ValueChanged(object sender, EventArgs e)
         {

@@ -193,6 +193,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     default: return Enums.Gender.Genderless;
                 }
             }
+            set { this.data[_PKM_Gender] = (byte)((this.data[_PKM_Gender] & 0xF9) | ((value == Enums.Gender.Female ? 1 : (value == Enums.Gender.Genderless ? 2 : 0)) << 1)); }
         }
         /// <summary>
         /// Bit 7 at 0x84: 0 male, 1 female.

@@ -172,7 +172,12 @@ namespace Pokemon_Mystery_Gift_Editor
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            Enums.Gender possibleGender = Functions.GetPossibleGenderOfPokemon(pkm.ID);
+            // Cancel and the close button leave pkm as it was.
+            if (this.DialogResult != true)
+                return;
+
+            Enums.Gender possibleGender = Functions.GetPossibleGenderOfPokemon((ushort)comboBoxPokemon.SelectedIndex);
+            int loadedNature = (int)pkm.Nature;
 
             pkm.ID = (ushort)comboBoxPokemon.SelectedIndex;
 
@@ -186,6 +191,14 @@ namespace Pokemon_Mystery_Gift_Editor
             pkm.IsNicknamed = checkBoxNameNickname.IsChecked == true;
 
             pkm.PID = (uint)numericUpDownPersonalityValue.Value;
+            // The nature is PID % 25, so a nature picked in the list moves the PID to it.
+            if (comboBoxNature.SelectedIndex != loadedNature)
+                pkm.PID = pkm.PID - (uint)pkm.Nature + (uint)comboBoxNature.SelectedIndex;
+            // A species without gender stays genderless; otherwise the checked button decides.
+            if (possibleGender == Enums.Gender.Genderless)
+                pkm.Gender = Enums.Gender.Genderless;
+            else
+                pkm.Gender = radioButtonGenderFemale.IsChecked == true ? Enums.Gender.Female : Enums.Gender.Male;
 
             pkm.Friendship = (byte)numericUpDownFriendship.Value;
             pkm.Exp = (int)numericUpDownExp.Value;
@@ -286,7 +299,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             this.DialogResult = true;
             // Closing raises Window_Closing, which is where the control values are copied into
-            // pkm.
+            // pkm. Cancel closes without copying them.
             this.Close();
         }
 

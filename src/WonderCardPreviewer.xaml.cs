@@ -243,11 +243,10 @@ namespace Pokemon_Mystery_Gift_Editor
                             bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "tIME");
                             bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "zTXt");
 
-                            // FileMode.Create truncates an existing file; if Write throws, the
-                            // stream and the memory buffer are left open.
-                            System.IO.Stream imageFile = System.IO.File.Open(dialog.FileName, System.IO.FileMode.Create);
-                            imageFile.Write(bitmapData, 0, bitmapData.Length);
-                            imageFile.Close();
+                            // FileMode.Create truncates an existing file; the file is closed even
+                            // if Write throws.
+                            using (System.IO.Stream imageFile = System.IO.File.Open(dialog.FileName, System.IO.FileMode.Create))
+                                imageFile.Write(bitmapData, 0, bitmapData.Length);
                             bitmap.Close();
                             break;
                         #endregion
