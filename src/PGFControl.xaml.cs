@@ -336,6 +336,16 @@ namespace Pokemon_Mystery_Gift_Editor
 
             isUpdatingComboBox = false;
         }
+
+        /// <summary>
+        /// Tells which characters of a text field cannot be stored, so its change is not saved.
+        /// </summary>
+        private void ShowInvalidCharactersWarning(string field, InvalidCharactersException icEx)
+        {
+            System.Windows.Forms.MessageBox.Show(string.Format("There are some invalid characters in the {0}.\r\n" +
+                                          "Please replace the following characters, otherwise the changes won't be saved: {1}.",
+                                          field, icEx.ProperInvalidCharacters), "Invalid characters", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+        }
         #endregion
 
         #region Methods (events)
@@ -434,9 +444,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 {
                     textBoxCardTitle.Foreground = (Brush)resourceDictionary["Style_TextBoxForegroundErrorColor"];
                     textBoxCardTitle.Background = (Brush)resourceDictionary["Style_TextBoxBackgroundErrorColor"];
-                    System.Windows.Forms.MessageBox.Show(string.Format("There are some invalid characters in the Card Title.\r\n" +
-                                                  "Please replace the following characters, otherwise the changes won't be saved: {0}.",
-                                                  icEx.ProperInvalidCharacters), "Invalid characters", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                    ShowInvalidCharactersWarning("Card Title", icEx);
                 }
                 // This is raised whether or not the title was stored.
                 ContentsHaveChanged(sender, new RoutedEventArgs());
@@ -594,9 +602,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 }
                 catch (InvalidCharactersException icEx)
                 {
-                    System.Windows.Forms.MessageBox.Show(string.Format("There are some invalid characters in the Nickname.\r\n" +
-                                                  "Please replace the following characters, otherwise the changes won't be saved: {0}.",
-                                                  icEx.ProperInvalidCharacters), "Invalid characters", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                    ShowInvalidCharactersWarning("Nickname", icEx);
                 }
                 ContentsHaveChanged(sender, new RoutedEventArgs());
             }
@@ -725,9 +731,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 }
                 catch (InvalidCharactersException icEx)
                 {
-                    System.Windows.Forms.MessageBox.Show(string.Format("There are some invalid characters in the OT Name.\r\n" +
-                                                  "Please replace the following characters, otherwise the changes won't be saved: {0}.",
-                                                  icEx.ProperInvalidCharacters), "Invalid characters", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                    ShowInvalidCharactersWarning("OT Name", icEx);
                 }
                 ContentsHaveChanged(sender, new RoutedEventArgs());
             }
