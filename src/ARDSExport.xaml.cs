@@ -321,18 +321,18 @@ namespace Pokemon_Mystery_Gift_Editor
                 trigger_2 &= ((toggleButtonTriggerY.IsChecked == null) ? 0xffffffff : _ButtonTrigger_Y);
 
                 // Bit values for triggers that are switched off
-                trigger_1 |= ((toggleButtonTriggerL.IsChecked == false && toggleButtonTriggerL.IsChecked != null) ? _ButtonTrigger_L_Off : 0u);
-                trigger_1 |= ((toggleButtonTriggerR.IsChecked == false && toggleButtonTriggerR.IsChecked != null) ? _ButtonTrigger_R_Off : 0u);
-                trigger_1 |= ((toggleButtonTriggerA.IsChecked == false && toggleButtonTriggerA.IsChecked != null) ? _ButtonTrigger_A_Off : 0u);
-                trigger_1 |= ((toggleButtonTriggerB.IsChecked == false && toggleButtonTriggerB.IsChecked != null) ? _ButtonTrigger_B_Off : 0u);
-                trigger_1 |= ((toggleButtonTriggerStart.IsChecked == false && toggleButtonTriggerStart.IsChecked != null) ? _ButtonTrigger_Start_Off : 0u);
-                trigger_1 |= ((toggleButtonTriggerSelect.IsChecked == false && toggleButtonTriggerSelect.IsChecked != null) ? _ButtonTrigger_Select_Off : 0u);
-                trigger_1 |= ((toggleButtonTriggerUp.IsChecked == false && toggleButtonTriggerUp.IsChecked != null) ? _ButtonTrigger_Up_Off : 0u);
-                trigger_1 |= ((toggleButtonTriggerDown.IsChecked == false && toggleButtonTriggerDown.IsChecked != null) ? _ButtonTrigger_Down_Off : 0u);
-                trigger_1 |= ((toggleButtonTriggerLeft.IsChecked == false && toggleButtonTriggerLeft.IsChecked != null) ? _ButtonTrigger_Left_Off : 0u);
-                trigger_1 |= ((toggleButtonTriggerRight.IsChecked == false && toggleButtonTriggerRight.IsChecked != null) ? _ButtonTrigger_Right_Off : 0u);
-                trigger_2 |= ((toggleButtonTriggerX.IsChecked == false && toggleButtonTriggerX.IsChecked != null) ? _ButtonTrigger_X_Off : 0u);
-                trigger_2 |= ((toggleButtonTriggerY.IsChecked == false && toggleButtonTriggerY.IsChecked != null) ? _ButtonTrigger_Y_Off : 0u);
+                trigger_1 |= (toggleButtonTriggerL.IsChecked == false ? _ButtonTrigger_L_Off : 0u);
+                trigger_1 |= (toggleButtonTriggerR.IsChecked == false ? _ButtonTrigger_R_Off : 0u);
+                trigger_1 |= (toggleButtonTriggerA.IsChecked == false ? _ButtonTrigger_A_Off : 0u);
+                trigger_1 |= (toggleButtonTriggerB.IsChecked == false ? _ButtonTrigger_B_Off : 0u);
+                trigger_1 |= (toggleButtonTriggerStart.IsChecked == false ? _ButtonTrigger_Start_Off : 0u);
+                trigger_1 |= (toggleButtonTriggerSelect.IsChecked == false ? _ButtonTrigger_Select_Off : 0u);
+                trigger_1 |= (toggleButtonTriggerUp.IsChecked == false ? _ButtonTrigger_Up_Off : 0u);
+                trigger_1 |= (toggleButtonTriggerDown.IsChecked == false ? _ButtonTrigger_Down_Off : 0u);
+                trigger_1 |= (toggleButtonTriggerLeft.IsChecked == false ? _ButtonTrigger_Left_Off : 0u);
+                trigger_1 |= (toggleButtonTriggerRight.IsChecked == false ? _ButtonTrigger_Right_Off : 0u);
+                trigger_2 |= (toggleButtonTriggerX.IsChecked == false ? _ButtonTrigger_X_Off : 0u);
+                trigger_2 |= (toggleButtonTriggerY.IsChecked == false ? _ButtonTrigger_Y_Off : 0u);
 
                 // Add base key code values
                 trigger_1 += (ulong)0x9400013000000000;

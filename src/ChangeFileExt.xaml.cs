@@ -29,16 +29,14 @@ namespace Pokemon_Mystery_Gift_Editor
             // Each checked box adds its flag, so an empty selection stays None and the combined
             // value is passed on.
             Functions.FileExtCOM FileExts = Functions.FileExtCOM.None;
-            // IsChecked is bool?, so "!x == false" is true only for true: an indeterminate (null)
-            // box lifts to null, compares unequal to false, and counts as unchecked.
-            FileExts = FileExts | ((!checkBoxFileAssociationSav.IsChecked == false) ? Functions.FileExtCOM.SAV : Functions.FileExtCOM.None);
-            FileExts = FileExts | ((!checkBoxFileAssociationDsv.IsChecked == false) ? Functions.FileExtCOM.DSV : Functions.FileExtCOM.None);
-            FileExts = FileExts | ((!checkBoxFileAssociationDat.IsChecked == false) ? Functions.FileExtCOM.DAT : Functions.FileExtCOM.None);
-            FileExts = FileExts | ((!checkBoxFileAssociation0.IsChecked == false) ? Functions.FileExtCOM._0 : Functions.FileExtCOM.None);
-            FileExts = FileExts | ((!checkBoxFileAssociationPcd.IsChecked == false) ? Functions.FileExtCOM.PCD : Functions.FileExtCOM.None);
-            FileExts = FileExts | ((!checkBoxFileAssociationPgt.IsChecked == false) ? Functions.FileExtCOM.PGT : Functions.FileExtCOM.None);
-            FileExts = FileExts | ((!checkBoxFileAssociationPgf.IsChecked == false) ? Functions.FileExtCOM.PGF : Functions.FileExtCOM.None);
-            FileExts = FileExts | ((!checkBoxFileAssociationPga.IsChecked == false) ? Functions.FileExtCOM.PGA : Functions.FileExtCOM.None);
+            FileExts = FileExts | ((checkBoxFileAssociationSav.IsChecked == true) ? Functions.FileExtCOM.SAV : Functions.FileExtCOM.None);
+            FileExts = FileExts | ((checkBoxFileAssociationDsv.IsChecked == true) ? Functions.FileExtCOM.DSV : Functions.FileExtCOM.None);
+            FileExts = FileExts | ((checkBoxFileAssociationDat.IsChecked == true) ? Functions.FileExtCOM.DAT : Functions.FileExtCOM.None);
+            FileExts = FileExts | ((checkBoxFileAssociation0.IsChecked == true) ? Functions.FileExtCOM._0 : Functions.FileExtCOM.None);
+            FileExts = FileExts | ((checkBoxFileAssociationPcd.IsChecked == true) ? Functions.FileExtCOM.PCD : Functions.FileExtCOM.None);
+            FileExts = FileExts | ((checkBoxFileAssociationPgt.IsChecked == true) ? Functions.FileExtCOM.PGT : Functions.FileExtCOM.None);
+            FileExts = FileExts | ((checkBoxFileAssociationPgf.IsChecked == true) ? Functions.FileExtCOM.PGF : Functions.FileExtCOM.None);
+            FileExts = FileExts | ((checkBoxFileAssociationPga.IsChecked == true) ? Functions.FileExtCOM.PGA : Functions.FileExtCOM.None);
 
 
             // Changing the shell context menu needs admin rights, so only an elevated process

@@ -169,9 +169,9 @@ namespace Pokemon_Mystery_Gift_Editor
             {
                 try
                 {
-                    Settings.SetSetting("BackupSave", new Settings.Setting(this.checkBoxBackupOldSaveFile.IsChecked.GetValueOrDefault() && this.checkBoxBackupOldSaveFile.IsChecked.HasValue ? "1" : "0"));
-                    Settings.SetSetting("CustomStyles", new Settings.Setting(this.checkBoxEnableStyles.IsChecked.GetValueOrDefault() && this.checkBoxEnableStyles.IsChecked.HasValue ? "1" : "0"));
-                    Settings.SetSetting("AdvancedEditing", new Settings.Setting(this.checkBoxEnableAdvancedEditing.IsChecked.GetValueOrDefault() && this.checkBoxEnableAdvancedEditing.IsChecked.HasValue ? "1" : "0"));
+                    Settings.SetSetting("BackupSave", new Settings.Setting(this.checkBoxBackupOldSaveFile.IsChecked == true ? "1" : "0"));
+                    Settings.SetSetting("CustomStyles", new Settings.Setting(this.checkBoxEnableStyles.IsChecked == true ? "1" : "0"));
+                    Settings.SetSetting("AdvancedEditing", new Settings.Setting(this.checkBoxEnableAdvancedEditing.IsChecked == true ? "1" : "0"));
                     Settings.SetSetting("WindowMaximized", new Settings.Setting((this.WindowState == WindowState.Maximized ? "1" : "0")));
                     Settings.SetSetting("WindowWidth", new Settings.Setting(Convert.ToInt32(this.Width).ToString()));
                     Settings.SetSetting("WindowHeight", new Settings.Setting(Convert.ToInt32(this.Height).ToString()));
@@ -291,7 +291,7 @@ namespace Pokemon_Mystery_Gift_Editor
                          "|Save Files (*.sav, *.dsv, *.0, *.dat)|*.sav;*.dsv;*.0;*.dat";
             ofd.Multiselect = true;
             bool? dialogResult = ofd.ShowDialog(this);
-            if ((dialogResult.GetValueOrDefault()) && (dialogResult.HasValue))
+            if (dialogResult == true)
                 foreach (string fileName in ofd.FileNames)
                 {
                     FileInfo fileInfo = new FileInfo(fileName);
@@ -567,7 +567,7 @@ namespace Pokemon_Mystery_Gift_Editor
 
                 PGFControl hex = new PGFControl();
                 hex.Pgf = file;
-                hex.AdvancedEditing = (this.checkBoxEnableAdvancedEditing.IsChecked.GetValueOrDefault() && this.checkBoxEnableAdvancedEditing.IsChecked.HasValue);
+                hex.AdvancedEditing = this.checkBoxEnableAdvancedEditing.IsChecked == true;
                 Grid grid = new Grid();
                 grid.Children.Add(hex);
                 ScrollViewer sv = new ScrollViewer();
@@ -650,7 +650,7 @@ namespace Pokemon_Mystery_Gift_Editor
 
                 PGAControl hex = new PGAControl();
                 hex.Pga = file;
-                hex.AdvancedEditing = (this.checkBoxEnableAdvancedEditing.IsChecked.GetValueOrDefault() && this.checkBoxEnableAdvancedEditing.IsChecked.HasValue);
+                hex.AdvancedEditing = this.checkBoxEnableAdvancedEditing.IsChecked == true;
                 Grid grid = new Grid();
                 grid.Children.Add(hex);
                 ScrollViewer sv = new ScrollViewer();
@@ -896,7 +896,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     bool reload = false;
                     if (sav.CheckSave(out reload))
                     {
-                        if (this.checkBoxBackupOldSaveFile.IsChecked.GetValueOrDefault() && this.checkBoxBackupOldSaveFile.IsChecked.HasValue)
+                        if (this.checkBoxBackupOldSaveFile.IsChecked == true)
                         {
                             if (File.Exists(sav.FileName + ".bak"))
                             {
@@ -934,7 +934,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     if (String.IsNullOrEmpty(pcd.FileName))
                         return SaveFileAs();
 
-                    if (this.checkBoxBackupOldSaveFile.IsChecked.GetValueOrDefault() && this.checkBoxBackupOldSaveFile.IsChecked.HasValue)
+                    if (this.checkBoxBackupOldSaveFile.IsChecked == true)
                     {
                         if (File.Exists(pcd.FileName + ".bak"))
                         {
@@ -963,7 +963,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     if (String.IsNullOrEmpty(pgt.FileName))
                         return SaveFileAs();
 
-                    if (this.checkBoxBackupOldSaveFile.IsChecked.GetValueOrDefault() && this.checkBoxBackupOldSaveFile.IsChecked.HasValue)
+                    if (this.checkBoxBackupOldSaveFile.IsChecked == true)
                     {
                         if (File.Exists(pgt.FileName + ".bak"))
                         {
@@ -995,7 +995,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     bool reload = false;
                     if (pgf.CheckSave(out reload))
                     {
-                        if (this.checkBoxBackupOldSaveFile.IsChecked.GetValueOrDefault() && this.checkBoxBackupOldSaveFile.IsChecked.HasValue)
+                        if (this.checkBoxBackupOldSaveFile.IsChecked == true)
                         {
                             if (File.Exists(pgf.FileName + ".bak"))
                             {
@@ -1035,7 +1035,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     bool reload = false;
                     if (pga.CheckSave(out reload))
                     {
-                        if (this.checkBoxBackupOldSaveFile.IsChecked.GetValueOrDefault() && this.checkBoxBackupOldSaveFile.IsChecked.HasValue)
+                        if (this.checkBoxBackupOldSaveFile.IsChecked == true)
                         {
                             if (File.Exists(pga.FileName + ".bak"))
                             {
@@ -1097,7 +1097,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     SaveFileDialog sfd = new SaveFileDialog();
                     sfd.Filter = "Pokémon Save File (*.sav, *.dsv, *.0, *.dat)|*.sav;*.dsv;*.0;*.dat";
                     bool? dialogResult = sfd.ShowDialog();
-                    if ((dialogResult.GetValueOrDefault()) && (dialogResult.HasValue))
+                    if (dialogResult == true)
                     {
                         bool reload = false;
                         if (sav.CheckSave(out reload))
@@ -1123,7 +1123,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     SaveFileDialog sfd = new SaveFileDialog();
                     sfd.Filter = "Pokémon Wonder Card File (*.pcd)|*.pcd";
                     bool? dialogResult = sfd.ShowDialog();
-                    if ((dialogResult.GetValueOrDefault()) && (dialogResult.HasValue))
+                    if (dialogResult == true)
                     {
                         File.WriteAllBytes(sfd.FileName, pcd.RawData);
                             
@@ -1138,7 +1138,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     SaveFileDialog sfd = new SaveFileDialog();
                     sfd.Filter = "Pokémon Gift File (*.pgt)|*.pgt";
                     bool? dialogResult = sfd.ShowDialog();
-                    if ((dialogResult.GetValueOrDefault()) && (dialogResult.HasValue))
+                    if (dialogResult == true)
                     {
                         File.WriteAllBytes(sfd.FileName, pgt.RawData);
                             
@@ -1154,7 +1154,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     SaveFileDialog sfd = new SaveFileDialog();
                     sfd.Filter = "Pokémon Mystery Gift File for Black/White (*.pgf)|*.pgf";
                     bool? dialogResult = sfd.ShowDialog();
-                    if ((dialogResult.GetValueOrDefault()) && (dialogResult.HasValue))
+                    if (dialogResult == true)
                     {
                         bool reload = false;
                         if (pgf.CheckSave(out reload))
@@ -1180,7 +1180,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     SaveFileDialog sfd = new SaveFileDialog();
                     sfd.Filter = "Pokémon Mystery Gift Album for Black/White (*.pga)|*.pga";
                     bool? dialogResult = sfd.ShowDialog();
-                    if ((dialogResult.GetValueOrDefault()) && (dialogResult.HasValue))
+                    if (dialogResult == true)
                     {
                         bool reload = false;
                         if (pga.CheckSave(out reload))

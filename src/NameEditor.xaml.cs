@@ -98,28 +98,28 @@ namespace Pokemon_Mystery_Gift_Editor
                 labelTextInfo.IsEnabled = radioButtonText.IsChecked == true;
 
                 // A slot's pair of boxes is enabled only when that index exists in textBytes.
-                numericTextBox1a.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 1);
-                numericTextBox1b.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 1);
-                numericTextBox2a.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 2);
-                numericTextBox2b.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 2);
-                numericTextBox3a.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 3);
-                numericTextBox3b.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 3);
-                numericTextBox4a.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 4);
-                numericTextBox4b.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 4);
-                numericTextBox5a.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 5);
-                numericTextBox5b.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 5);
-                numericTextBox6a.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 6);
-                numericTextBox6b.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 6);
-                numericTextBox7a.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 7);
-                numericTextBox7b.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 7);
-                numericTextBox8a.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 8);
-                numericTextBox8b.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 8);
-                numericTextBox9a.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 9);
-                numericTextBox9b.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 9);
-                numericTextBox10a.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 10);
-                numericTextBox10b.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 10);
-                numericTextBox11a.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 11);
-                numericTextBox11b.IsEnabled = radioButtonBytes.IsChecked == true && !(textBytes.Length < 11);
+                numericTextBox1a.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 1;
+                numericTextBox1b.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 1;
+                numericTextBox2a.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 2;
+                numericTextBox2b.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 2;
+                numericTextBox3a.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 3;
+                numericTextBox3b.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 3;
+                numericTextBox4a.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 4;
+                numericTextBox4b.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 4;
+                numericTextBox5a.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 5;
+                numericTextBox5b.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 5;
+                numericTextBox6a.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 6;
+                numericTextBox6b.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 6;
+                numericTextBox7a.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 7;
+                numericTextBox7b.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 7;
+                numericTextBox8a.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 8;
+                numericTextBox8b.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 8;
+                numericTextBox9a.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 9;
+                numericTextBox9b.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 9;
+                numericTextBox10a.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 10;
+                numericTextBox10b.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 10;
+                numericTextBox11a.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 11;
+                numericTextBox11b.IsEnabled = radioButtonBytes.IsChecked == true && textBytes.Length >= 11;
             }
         }
 

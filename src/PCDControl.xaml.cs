@@ -233,7 +233,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             if (!this.isLoading)
             {
-                this.Pcd.Active = checkBoxCardActive.IsChecked ?? false && checkBoxCardActive.IsChecked != null;
+                this.Pcd.Active = checkBoxCardActive.IsChecked == true;
                 this.ContentsHaveChanged(sender, new RoutedEventArgs());
             }
         }
@@ -242,7 +242,7 @@ namespace Pokemon_Mystery_Gift_Editor
         /// Checking stores 1 and unchecking stores 0, unless the value already agrees with the box
         /// (it was set through the spinner). Values above 1 can be set only through the spinner.
         /// </summary>
-        private void checkBoxCardDetails_CheckedChanged(object sender, RoutedEventArgs e) { if ((checkBoxCardDetails.IsChecked == true) != (numericUpDownCardDetails.Value >= 1)) numericUpDownCardDetails.Value = (checkBoxCardDetails.IsChecked ?? false && checkBoxCardDetails.IsChecked != null) ? 1 : 0; }
+        private void checkBoxCardDetails_CheckedChanged(object sender, RoutedEventArgs e) { if ((checkBoxCardDetails.IsChecked == true) != (numericUpDownCardDetails.Value >= 1)) numericUpDownCardDetails.Value = (checkBoxCardDetails.IsChecked == true) ? 1 : 0; }
 
         private void numericUpDownCardDetails_ValueChanged(object sender, EventArgs e)
         {
@@ -289,7 +289,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             Symbols symbols = new Symbols(Characters.CharTable);
             symbols.Owner = Window.GetWindow(this);
-            if (symbols.ShowDialog() ?? false && symbols.ShowDialog() != null)
+            if (symbols.ShowDialog() == true)
             {
                 // Symbols are inserted at the caret. The new text reaches pcd only when the box
                 // later loses focus and passes validation.
@@ -326,7 +326,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             Symbols symbols = new Symbols(Characters.CharTable);
             symbols.Owner = Window.GetWindow(this);
-            if (symbols.ShowDialog() ?? false && symbols.ShowDialog() != null)
+            if (symbols.ShowDialog() == true)
             {
                 textBoxCardComment.Text = textBoxCardComment.Text.Insert(textBoxCardComment.SelectionStart, symbols.SelectedSymbols);
                 ContentsHaveChanged(sender, new RoutedEventArgs());
@@ -394,20 +394,20 @@ namespace Pokemon_Mystery_Gift_Editor
         /// </summary>
         private void checkBoxCardRedistributionUnlimited_CheckedChanged(object sender, RoutedEventArgs e)
         {
-            numericUpDownCardRedistributionAmount.IsEnabled = !checkBoxCardRedistributionUnlimited.IsChecked ?? true && checkBoxCardRedistributionUnlimited.IsChecked != null;
-            numericUpDownCardRedistributionAmount.MaxValue = (checkBoxCardRedistributionUnlimited.IsChecked ?? false && checkBoxCardRedistributionUnlimited.IsChecked != null) ? 255 : 254;
-            numericUpDownCardRedistributionAmount.Value = (checkBoxCardRedistributionUnlimited.IsChecked ?? false && checkBoxCardRedistributionUnlimited.IsChecked != null) ? 255 : 0;
+            numericUpDownCardRedistributionAmount.IsEnabled = checkBoxCardRedistributionUnlimited.IsChecked == false;
+            numericUpDownCardRedistributionAmount.MaxValue = (checkBoxCardRedistributionUnlimited.IsChecked == true) ? 255 : 254;
+            numericUpDownCardRedistributionAmount.Value = (checkBoxCardRedistributionUnlimited.IsChecked == true) ? 255 : 0;
         }
 
         private void checkBoxCardRedistributionDPPtHGSS_CheckedChanged(object sender, RoutedEventArgs e)
         {
             // Each checked box adds its flag value, so with distinct single-bit flags the sum
             // equals a bitwise OR of the selected games.
-            Enums.RedistributionGame games = (Enums.RedistributionGame)((checkBoxCardRedistributionD.IsChecked ?? false && checkBoxCardRedistributionD.IsChecked != null ? 1 : 0) * (int)Enums.RedistributionGame.Diamond +
-                (checkBoxCardRedistributionP.IsChecked ?? false && checkBoxCardRedistributionP.IsChecked != null ? 1 : 0) * (int)Enums.RedistributionGame.Pearl +
-                (checkBoxCardRedistributionPt.IsChecked ?? false && checkBoxCardRedistributionPt.IsChecked != null ? 1 : 0) * (int)Enums.RedistributionGame.Platinum +
-                (checkBoxCardRedistributionHG.IsChecked ?? false && checkBoxCardRedistributionHG.IsChecked != null ? 1 : 0) * (int)Enums.RedistributionGame.HeartGold +
-                (checkBoxCardRedistributionSS.IsChecked ?? false && checkBoxCardRedistributionSS.IsChecked != null ? 1 : 0) * (int)Enums.RedistributionGame.SoulSilver);
+            Enums.RedistributionGame games = (Enums.RedistributionGame)((checkBoxCardRedistributionD.IsChecked == true ? 1 : 0) * (int)Enums.RedistributionGame.Diamond +
+                (checkBoxCardRedistributionP.IsChecked == true ? 1 : 0) * (int)Enums.RedistributionGame.Pearl +
+                (checkBoxCardRedistributionPt.IsChecked == true ? 1 : 0) * (int)Enums.RedistributionGame.Platinum +
+                (checkBoxCardRedistributionHG.IsChecked == true ? 1 : 0) * (int)Enums.RedistributionGame.HeartGold +
+                (checkBoxCardRedistributionSS.IsChecked == true ? 1 : 0) * (int)Enums.RedistributionGame.SoulSilver);
 
             if (!this.isLoading)
             {
@@ -457,7 +457,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             PokemonEditor p = new PokemonEditor(pcd.Pkm);
             p.Owner = Window.GetWindow(this);
-            if (p.ShowDialog() ?? false && p.ShowDialog() != null)
+            if (p.ShowDialog() == true)
             {
                 // The card gets a PKM rebuilt from the editor's RawData rather than the editor's
                 // own object. The reload then refreshes the creature label.
@@ -548,7 +548,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             // While the separate previewer window is open, the inline preview is hidden. Closing
             // the window unchecks the toggle and shows the inline preview again.
-            if ((toggleButtonCardPreviewer.IsChecked ?? false) && toggleButtonCardPreviewer.IsChecked != null)
+            if (toggleButtonCardPreviewer.IsChecked == true)
             {
                 this.wcp = new WonderCardPreviewer();
                 // Filled before Show so the window opens with the card's current contents.

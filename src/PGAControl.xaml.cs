@@ -70,7 +70,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             set
             {
-                if (value == true)
+                if (value)
                 {
                     imageIcon1.Visibility = System.Windows.Visibility.Visible;
                     imageIcon2.Visibility = System.Windows.Visibility.Visible;

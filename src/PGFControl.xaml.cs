@@ -99,7 +99,7 @@ namespace Pokemon_Mystery_Gift_Editor
             UpdateComboBoxSelectedItem(comboBoxCardType, PGF.CardTypes, (int)numericUpDownCardType.Value);
             numericUpDownCardId.Value = Pgf.GetRawDataUInt(176, 2);
             // Only the value 3 counts as used. Any other byte value loads as unused.
-            checkBoxGiftUsed.IsChecked = (Pgf.GetRawDataUInt(180, 1) == 3) ? true : false;
+            checkBoxGiftUsed.IsChecked = Pgf.GetRawDataUInt(180, 1) == 3;
             textBoxCardTitle.Text = Pgf.GetRawDataString(96, 74);
             numericUpDownRibbon1.Value = Pgf.GetRawDataUInt(178, 1);
             UpdateComboBoxSelectedItem(comboBoxRibbon1, PGF.Ribbons1, (int)numericUpDownRibbon1.Value);
@@ -186,7 +186,7 @@ namespace Pokemon_Mystery_Gift_Editor
 
             numericUpDownRibbon2.Value = Pgf.GetRawDataUInt(12, 1);
             // Only the value 1 loads as checked. Any other value shows as unchecked.
-            checkBoxManaphyEgg.IsChecked = Pgf.GetRawDataUInt(92, 1) == 1 ? true : false;
+            checkBoxManaphyEgg.IsChecked = Pgf.GetRawDataUInt(92, 1) == 1;
 
             // Hex Editor
             hexEditor.HexData = Pgf.RawData;
@@ -456,7 +456,7 @@ namespace Pokemon_Mystery_Gift_Editor
             Symbols symbolsWindow = new Symbols(Characters.CharTable);
             symbolsWindow.Owner = Window.GetWindow(this);
             bool? result = symbolsWindow.ShowDialog();
-            if (result == true && result != null)
+            if (result == true)
             {
                 textBoxCardTitle.Text = textBoxCardTitle.Text.Insert(textBoxCardTitle.SelectionStart, symbolsWindow.SelectedSymbols);
                 ContentsHaveChanged(sender, new RoutedEventArgs());

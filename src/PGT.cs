@@ -41,7 +41,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             get
             {
-                return Functions.ByteEquals(rawData, rawData_new) == false || active != active_new;
+                return !Functions.ByteEquals(rawData, rawData_new) || active != active_new;
             }
         }
         /// <summary>

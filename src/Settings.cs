@@ -181,7 +181,7 @@ namespace Pokemon_Mystery_Gift_Editor
                         {
                             // Any text other than "0" counts as true, so stray spaces or "false"
                             // read back as true.
-                            boolArray[i] = stringArray[i] == "0" ? (false) : (true);
+                            boolArray[i] = stringArray[i] != "0";
                         }
                         return boolArray;
                     }
@@ -191,7 +191,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 {
                     string tempArray = "";
                     foreach (bool i in value)
-                        tempArray += (i ? ("1") : ("0")) + ",";
+                        tempArray += (i ? "1" : "0") + ",";
                     if (tempArray.Length > 0) tempArray = tempArray.Remove(tempArray.Length - 1);
                     Value = tempArray;
                 }
@@ -212,7 +212,7 @@ namespace Pokemon_Mystery_Gift_Editor
                             boolArrayArray[i] = new bool[stringArrayArray[i].Length];
                             for (int j = 0; j < boolArrayArray[i].Length; j++)
                             {
-                                boolArrayArray[i][j] = stringArrayArray[i][j] == "0" ? (false) : (true);
+                                boolArrayArray[i][j] = stringArrayArray[i][j] != "0";
                             }
                         }
                         return boolArrayArray;
@@ -226,7 +226,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     {
                         foreach (bool inumer in boolArray)
                         {
-                            tempArray += (inumer ? ("1") : ("0")) + ",";
+                            tempArray += (inumer ? "1" : "0") + ",";
                         }
                         // Assumes every inner array has at least one item; an empty inner array
                         // here removes the previous separator or throws on the first row. Example:
