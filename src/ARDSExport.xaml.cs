@@ -153,7 +153,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 {
                     string game = (customGameType[customEntryCount] == GameType.DiamondPearl) ? "DP" 
                         : ((customGameType[customEntryCount] == GameType.Platinum) ? "Pt" : "HGSS");
-                    string region = ((GameRegion)customGameRegion[customEntryCount]).ToString();
+                    string region = customGameRegion[customEntryCount].ToString();
 
                     Dictionary<string, string> values = new Dictionary<string, string>();
                     values.Add("name", customGameName[customEntryCount]);
@@ -197,7 +197,7 @@ namespace Pokemon_Mystery_Gift_Editor
             // When it is disabled, export and preview behave as if it were checked.
             if (this.gameType != GameType.DiamondPearl && this.gameType != GameType.HeartGoldSoulSilver)
             {
-                (stackPanelGiftsAndCards.Children[11] as CheckBox).IsEnabled = false;
+                stackPanelGiftsAndCards.Children[11].IsEnabled = false;
             }
             #endregion
 
@@ -211,10 +211,10 @@ namespace Pokemon_Mystery_Gift_Editor
                 PGTs = new PGT[] { new PGT(pgt.RawData, true), new PGT(pgt.RawData, true), new PGT(pgt.RawData, true), new PGT(pgt.RawData, true),
                     new PGT(pgt.RawData, true), new PGT(pgt.RawData, true), new PGT(pgt.RawData, true), new PGT(pgt.RawData, true) };
 
-                (stackPanelGiftsAndCards.Children[8] as CheckBox).IsEnabled = false;
-                (stackPanelGiftsAndCards.Children[9] as CheckBox).IsEnabled = false;
-                (stackPanelGiftsAndCards.Children[10] as CheckBox).IsEnabled = false;
-                (stackPanelGiftsAndCards.Children[11] as CheckBox).IsEnabled = false;
+                stackPanelGiftsAndCards.Children[8].IsEnabled = false;
+                stackPanelGiftsAndCards.Children[9].IsEnabled = false;
+                stackPanelGiftsAndCards.Children[10].IsEnabled = false;
+                stackPanelGiftsAndCards.Children[11].IsEnabled = false;
             }
             #endregion
             #region If Only PCD Used, Create Additional Cards & Disable Download and Egg Gifts For All Cards and Disable
@@ -226,15 +226,15 @@ namespace Pokemon_Mystery_Gift_Editor
 
                 PCDs = new PCD[] { new PCD(pcd.RawData, true), new PCD(pcd.RawData, true), new PCD(pcd.RawData, true) };
 
-                (stackPanelGiftsAndCards.Children[0] as CheckBox).IsEnabled = false;
-                (stackPanelGiftsAndCards.Children[1] as CheckBox).IsEnabled = false;
-                (stackPanelGiftsAndCards.Children[2] as CheckBox).IsEnabled = false;
-                (stackPanelGiftsAndCards.Children[3] as CheckBox).IsEnabled = false;
-                (stackPanelGiftsAndCards.Children[4] as CheckBox).IsEnabled = false;
-                (stackPanelGiftsAndCards.Children[5] as CheckBox).IsEnabled = false;
-                (stackPanelGiftsAndCards.Children[6] as CheckBox).IsEnabled = false;
-                (stackPanelGiftsAndCards.Children[7] as CheckBox).IsEnabled = false;
-                (stackPanelGiftsAndCards.Children[11] as CheckBox).IsEnabled = false;
+                stackPanelGiftsAndCards.Children[0].IsEnabled = false;
+                stackPanelGiftsAndCards.Children[1].IsEnabled = false;
+                stackPanelGiftsAndCards.Children[2].IsEnabled = false;
+                stackPanelGiftsAndCards.Children[3].IsEnabled = false;
+                stackPanelGiftsAndCards.Children[4].IsEnabled = false;
+                stackPanelGiftsAndCards.Children[5].IsEnabled = false;
+                stackPanelGiftsAndCards.Children[6].IsEnabled = false;
+                stackPanelGiftsAndCards.Children[7].IsEnabled = false;
+                stackPanelGiftsAndCards.Children[11].IsEnabled = false;
             }
             #endregion
 
@@ -335,24 +335,24 @@ namespace Pokemon_Mystery_Gift_Editor
                 trigger_2 |= (toggleButtonTriggerY.IsChecked == false ? _ButtonTrigger_Y_Off : 0u);
 
                 // Add base key code values
-                trigger_1 += (ulong)0x9400013000000000;
+                trigger_1 += 0x9400013000000000;
                 // The high 32 bits are still zero here, so adding the base puts the address in the
                 // upper word without carrying into the value. Example: 0xfdff0000 becomes
                 // 0x94000130FDFF0000, printed as "94000130 FDFF0000".
-                trigger_2 += (ulong)0x9400013600000000;
+                trigger_2 += 0x9400013600000000;
 
                 string code = "";
 
                 // The untouched sum means no button is set for this register, and that line is
                 // left out. All buttons null gives an empty string. The newline is added only when
                 // a second line follows, so the text never ends in "\r\n".
-                if (trigger_1 != (ulong)0x94000130ffffffff)
+                if (trigger_1 != 0x94000130ffffffff)
                 {
                     // ToString("X") gives 16 digits here because the leading digit is 9, so
                     // inserting at 8 always splits address from value.
-                    code += trigger_1.ToString("X").Insert(8, " ") + ((trigger_2 != (ulong)0x94000136ffffffff) ? "\r\n" : "");
+                    code += trigger_1.ToString("X").Insert(8, " ") + ((trigger_2 != 0x94000136ffffffff) ? "\r\n" : "");
                 }
-                if (trigger_2 != (ulong)0x94000136ffffffff)
+                if (trigger_2 != 0x94000136ffffffff)
                 {
                     code += trigger_2.ToString("X").Insert(8, " ");
                 }
@@ -646,7 +646,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 this.selectedGiftsAndCards = new bool[stackPanelGiftsAndCards.Children.Count];
                 // A slot counts as selected only when it is both checked and enabled, so disabled
                 // slots are never exported.
-                for (int i = 0; i < stackPanelGiftsAndCards.Children.Count; i++) { this.selectedGiftsAndCards[i] = ((((CheckBox)stackPanelGiftsAndCards.Children[i]).IsChecked == true) && ((CheckBox)stackPanelGiftsAndCards.Children[i]).IsEnabled); }
+                for (int i = 0; i < stackPanelGiftsAndCards.Children.Count; i++) { this.selectedGiftsAndCards[i] = ((((CheckBox)stackPanelGiftsAndCards.Children[i]).IsChecked == true) && stackPanelGiftsAndCards.Children[i].IsEnabled); }
 
                 // The loop stops before the last index, which is the activate box rather than a
                 // slot.
@@ -656,7 +656,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     // The flag is set when the activate box is disabled, when it is checked, or
                     // when the game is neither DiamondPearl nor HeartGoldSoulSilver, as in the
                     // preview. It is set only for slots holding a gift.
-                    if (((CheckBox)stackPanelGiftsAndCards.Children[selectedGiftsAndCards.Length - 1]).IsEnabled == false
+                    if (!stackPanelGiftsAndCards.Children[selectedGiftsAndCards.Length - 1].IsEnabled
                         || selectedGiftsAndCards[selectedGiftsAndCards.Length - 1]
                         || (gameType != GameType.DiamondPearl && gameType != GameType.HeartGoldSoulSilver))
                     {
@@ -855,7 +855,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     PGT pgt = new PGT(PGTs[comboBoxARDSPreviewType.SelectedIndex].RawData, PGTs[comboBoxARDSPreviewType.SelectedIndex].Active);
                     // Active is forced on for slots with a gift when the activate box is checked
                     // or disabled, matching export.
-                    if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || ((CheckBox)stackPanelGiftsAndCards.Children[11]).IsEnabled == false)
+                    if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || !stackPanelGiftsAndCards.Children[11].IsEnabled)
                     {
                         if (pgt.GiftType != Enums.GiftType.None)
                         {
@@ -869,7 +869,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 else if (comboBoxARDSPreviewType.SelectedIndex >= 8 && PCDs != null)
                 {
                     PCD pcd = new PCD(PCDs[comboBoxARDSPreviewType.SelectedIndex - 8].RawData, PCDs[comboBoxARDSPreviewType.SelectedIndex - 8].Active);
-                    if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || ((CheckBox)stackPanelGiftsAndCards.Children[11]).IsEnabled == false)
+                    if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || !stackPanelGiftsAndCards.Children[11].IsEnabled)
                     {
                         if (pcd.GiftType != Enums.GiftType.None)
                         {
@@ -889,7 +889,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 if (comboBoxARDSPreviewType.SelectedIndex == 0 && comboBoxARDSPreviewType.SelectedIndex >= 0)
                 {
                     PGT pgt = new PGT(PGTs[comboBoxARDSPreviewType.SelectedIndex].RawData, PGTs[comboBoxARDSPreviewType.SelectedIndex].Active);
-                    if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || ((CheckBox)stackPanelGiftsAndCards.Children[11]).IsEnabled == false)
+                    if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || !stackPanelGiftsAndCards.Children[11].IsEnabled)
                     {
                         if (pgt.GiftType != Enums.GiftType.None)
                         {
@@ -902,7 +902,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 else if (comboBoxARDSPreviewType.SelectedIndex == 1)
                 {
                     PCD pcd = new PCD(PCDs[comboBoxARDSPreviewType.SelectedIndex - 1].RawData, PCDs[comboBoxARDSPreviewType.SelectedIndex - 1].Active);
-                    if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || ((CheckBox)stackPanelGiftsAndCards.Children[11]).IsEnabled == false)
+                    if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || !stackPanelGiftsAndCards.Children[11].IsEnabled)
                     {
                         if (pcd.GiftType != Enums.GiftType.None)
                         {

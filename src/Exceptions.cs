@@ -12,7 +12,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             get
             {
-                return Message.ToString();
+                return Message;
             }
         }
 
@@ -126,11 +126,11 @@ namespace Pokemon_Mystery_Gift_Editor
                 for (int i = 0; i < InvalidCharacters.Length; i++)
                 {
                     if (i + 1 == InvalidCharacters.Length && i > 0)
-                        result += string.Format(" and '{0}'", InvalidCharacters[i].ToString());
+                        result += string.Format(" and '{0}'", InvalidCharacters[i]);
                     else if (i > 0)
-                        result += string.Format(", '{0}'", InvalidCharacters[i].ToString());
+                        result += string.Format(", '{0}'", InvalidCharacters[i]);
                     else
-                        result += string.Format("'{0}'", InvalidCharacters[i].ToString());
+                        result += string.Format("'{0}'", InvalidCharacters[i]);
                 }
                 return result;
             }

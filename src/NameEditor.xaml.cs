@@ -135,7 +135,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 int character = 0;
                 if (i < textBoxText.Text.Length)
                 {
-                    char c = Convert.ToChar(textBoxText.Text[i]);
+                    char c = textBoxText.Text[i];
                     // A character missing from the table is stored as '?', as codes missing from
                     // it are shown.
                     if (!Characters.CharTable2.ContainsKey(c))

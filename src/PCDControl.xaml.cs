@@ -556,11 +556,11 @@ namespace Pokemon_Mystery_Gift_Editor
                 this.wcp.Owner = Window.GetWindow(this);
                 this.wcp.Show();
                 wonderCardPreview.Visibility = Visibility.Hidden;
-                this.wcp.Closed += (EventHandler)((object toggleButtonCardPreview, EventArgs ea) =>
+                this.wcp.Closed += (window, args) =>
                 {
                     toggleButtonCardPreviewer.IsChecked = false;
                     wonderCardPreview.Visibility = Visibility.Visible;
-                });
+                };
             }
             else
             {

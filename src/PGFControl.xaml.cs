@@ -392,7 +392,7 @@ namespace Pokemon_Mystery_Gift_Editor
             if (!isLoading)
             {
                 // Used is stored as 3 and unused as 1, to match the test in ReloadGUI.
-                Pgf.SetRawDataUInt(180, 1, (checkBoxGiftUsed.IsChecked == true) ? (uint)0x3 : (uint)0x1);
+                Pgf.SetRawDataUInt(180, 1, (checkBoxGiftUsed.IsChecked == true) ? 0x3u : 0x1u);
                 ContentsHaveChanged(sender, new RoutedEventArgs());
             }
         }
@@ -1083,7 +1083,7 @@ namespace Pokemon_Mystery_Gift_Editor
             if (!isLoading)
             {
                 // Checked is stored as 1 and unchecked as 0.
-                Pgf.SetRawDataUInt(92, 1, (checkBoxManaphyEgg.IsChecked == true) ? (uint)0x1 : (uint)0x0);
+                Pgf.SetRawDataUInt(92, 1, (checkBoxManaphyEgg.IsChecked == true) ? 0x1u : 0x0u);
                 ContentsHaveChanged(sender, new RoutedEventArgs());
             }
         }

@@ -198,7 +198,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             if (rawData.Length != _PGT_Length)
             {
-                throw new FileSizeMismatchException("The Gift file doesn't have the correct size.", (long)rawData.Length, (long)_PGT_Length);
+                throw new FileSizeMismatchException("The Gift file doesn't have the correct size.", rawData.Length, _PGT_Length);
             }
 
             rawData.CopyTo(this.rawData, 0);

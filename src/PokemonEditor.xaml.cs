@@ -144,17 +144,17 @@ namespace Pokemon_Mystery_Gift_Editor
                 {
                     // Convert.ToInt16 accepts whatever numeric type the Tag holds. The IDs here
                     // stay far below its 32767 limit.
-                    if (comboBoxMove1.Items[i] is System.Windows.Controls.ComboBoxItem && Convert.ToInt16(((System.Windows.Controls.ComboBoxItem)comboBoxMove1.Items[i]).Tag) == (int)pkm.Move1)
+                    if (comboBoxMove1.Items[i] is System.Windows.Controls.ComboBoxItem && Convert.ToInt16(((System.Windows.Controls.ComboBoxItem)comboBoxMove1.Items[i]).Tag) == pkm.Move1)
                         comboBoxMove1.SelectedIndex = i;
-                    if (comboBoxMove2.Items[i] is System.Windows.Controls.ComboBoxItem && Convert.ToInt16(((System.Windows.Controls.ComboBoxItem)comboBoxMove2.Items[i]).Tag) == (int)pkm.Move2)
+                    if (comboBoxMove2.Items[i] is System.Windows.Controls.ComboBoxItem && Convert.ToInt16(((System.Windows.Controls.ComboBoxItem)comboBoxMove2.Items[i]).Tag) == pkm.Move2)
                         comboBoxMove2.SelectedIndex = i;
-                    if (comboBoxMove3.Items[i] is System.Windows.Controls.ComboBoxItem && Convert.ToInt16(((System.Windows.Controls.ComboBoxItem)comboBoxMove3.Items[i]).Tag) == (int)pkm.Move3)
+                    if (comboBoxMove3.Items[i] is System.Windows.Controls.ComboBoxItem && Convert.ToInt16(((System.Windows.Controls.ComboBoxItem)comboBoxMove3.Items[i]).Tag) == pkm.Move3)
                         comboBoxMove3.SelectedIndex = i;
-                    if (comboBoxMove4.Items[i] is System.Windows.Controls.ComboBoxItem && Convert.ToInt16(((System.Windows.Controls.ComboBoxItem)comboBoxMove4.Items[i]).Tag) == (int)pkm.Move4)
+                    if (comboBoxMove4.Items[i] is System.Windows.Controls.ComboBoxItem && Convert.ToInt16(((System.Windows.Controls.ComboBoxItem)comboBoxMove4.Items[i]).Tag) == pkm.Move4)
                         comboBoxMove4.SelectedIndex = i;
                 }
                 for (int i = 0; i < comboBoxHeldItem.Items.Count; i++)
-                    if (comboBoxHeldItem.Items[i] is System.Windows.Controls.ComboBoxItem && Convert.ToInt16(((System.Windows.Controls.ComboBoxItem)comboBoxHeldItem.Items[i]).Tag) == (int)pkm.HeldItem)
+                    if (comboBoxHeldItem.Items[i] is System.Windows.Controls.ComboBoxItem && Convert.ToInt16(((System.Windows.Controls.ComboBoxItem)comboBoxHeldItem.Items[i]).Tag) == pkm.HeldItem)
                         comboBoxHeldItem.SelectedIndex = i;
                 #endregion
 
