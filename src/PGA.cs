@@ -147,19 +147,17 @@ namespace Pokemon_Mystery_Gift_Editor
             {
                 // Rebuilds all 256 bytes, so any ID missing from the list is cleared. Duplicates
                 // are harmless, and IDs with no bit in the 256 bytes drop out. A null list throws.
-                List<ushort> items = value;
-                byte[] newList = new byte[0];
-                newList = new byte[256];
+                byte[] newList = new byte[_PGA_UsedWCIDs_Length];
                 for (int i = 0; i < newList.Length; i++)
                 {
-                    if (items.Contains((ushort)(8 * i)) && 8 * i > 0) { newList[i] |= 0x01; }
-                    if (items.Contains((ushort)((8 * i) + 1))) { newList[i] |= 0x02; }
-                    if (items.Contains((ushort)((8 * i) + 2))) { newList[i] |= 0x04; }
-                    if (items.Contains((ushort)((8 * i) + 3))) { newList[i] |= 0x08; }
-                    if (items.Contains((ushort)((8 * i) + 4))) { newList[i] |= 0x10; }
-                    if (items.Contains((ushort)((8 * i) + 5))) { newList[i] |= 0x20; }
-                    if (items.Contains((ushort)((8 * i) + 6))) { newList[i] |= 0x40; }
-                    if (items.Contains((ushort)((8 * i) + 7)) && (8 * i) + 7 <= 2047) { newList[i] |= 0x80; }
+                    if (value.Contains((ushort)(8 * i)) && 8 * i > 0) { newList[i] |= 0x01; }
+                    if (value.Contains((ushort)((8 * i) + 1))) { newList[i] |= 0x02; }
+                    if (value.Contains((ushort)((8 * i) + 2))) { newList[i] |= 0x04; }
+                    if (value.Contains((ushort)((8 * i) + 3))) { newList[i] |= 0x08; }
+                    if (value.Contains((ushort)((8 * i) + 4))) { newList[i] |= 0x10; }
+                    if (value.Contains((ushort)((8 * i) + 5))) { newList[i] |= 0x20; }
+                    if (value.Contains((ushort)((8 * i) + 6))) { newList[i] |= 0x40; }
+                    if (value.Contains((ushort)((8 * i) + 7)) && (8 * i) + 7 <= 2047) { newList[i] |= 0x80; }
                 }
                 this.SetRawData(_PGA_UsedWCIDs, newList);
             }
@@ -200,10 +198,10 @@ namespace Pokemon_Mystery_Gift_Editor
         /// <returns>A PGF containing the Wonder Card data</returns>
         public PGF GetPGF(int id)
         {
-            byte[] data = new byte[204];
+            byte[] data = new byte[PGF._PGF_Length];
             // There is no range check. Slot 11 starts at 2500 and ends exactly at 2704, while slot
             // 12 would run past 2712 and throw.
-            Array.Copy(this.RawDataDecrypted, _PGA_PGF1 + (id * 204), data, 0, 204);
+            Array.Copy(this.RawDataDecrypted, _PGA_PGF1 + (id * PGF._PGF_Length), data, 0, PGF._PGF_Length);
             return new PGF(data);
         }
         /// <summary>
@@ -245,7 +243,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             // Writes the working copy only. The file bytes catch up on the next Encrypt, for
             // example through RawData.
-            this.SetRawData(_PGA_PGF1 + (id * 204), pgf.RawData);
+            this.SetRawData(_PGA_PGF1 + (id * PGF._PGF_Length), pgf.RawData);
         }
         /// <summary>
         /// Sets the raw data at the specified index to the specified data.
@@ -262,8 +260,8 @@ namespace Pokemon_Mystery_Gift_Editor
         /// <param name="id">The index of the PGF to wipe from 0 to 11</param>
         public void ResetPGF(int id)
         {
-            byte[] pgf = new byte[204];
-            Array.Copy(pgf, 0, this.rawDataDecrypted, _PGA_PGF1 + (id * 204), 204);
+            byte[] pgf = new byte[PGF._PGF_Length];
+            Array.Copy(pgf, 0, this.rawDataDecrypted, _PGA_PGF1 + (id * PGF._PGF_Length), PGF._PGF_Length);
         }
         /// <summary>
         /// Decrypts the object's data and returns it.
@@ -277,9 +275,9 @@ namespace Pokemon_Mystery_Gift_Editor
             // Each little-endian 16-bit word below the footer is XORed with the high half of the
             // next PRNG value. The same seed stream undoes the XOR, so Encrypt runs the identical
             // loop.
-            for (int x = 0; x < (_PGA_Length - 8); x += 2)
+            for (int x = 0; x < _PGA_Footer; x += 2)
             {
-                ushort val = BitConverter.ToUInt16(new byte[] { decryptedData[x], decryptedData[x + 1] }, 0);
+                ushort val = BitConverter.ToUInt16(decryptedData, x);
                 val ^= (ushort)(prng.NextNum() >> 16);
                 decryptedData[x] = (byte)val;
                 decryptedData[x + 1] = (byte)(val >> 8);
@@ -298,9 +296,9 @@ namespace Pokemon_Mystery_Gift_Editor
             this.rawDataDecrypted.CopyTo(encryptedData, 0);
             // The seed comes from the working copy, whose footer is the one written below.
             PRNG prng = new PRNG(BitConverter.ToUInt32(this.rawDataDecrypted, _PGA_Footer_Seed));
-            for (int x = 0; x < (_PGA_Length - 8); x += 2)
+            for (int x = 0; x < _PGA_Footer; x += 2)
             {
-                ushort val = BitConverter.ToUInt16(new byte[] { encryptedData[x], encryptedData[x + 1] }, 0);
+                ushort val = BitConverter.ToUInt16(encryptedData, x);
                 val ^= (ushort)(prng.NextNum() >> 16);
                 encryptedData[x] = (byte)val;
                 encryptedData[x + 1] = (byte)(val >> 8);
