@@ -415,7 +415,6 @@ namespace Pokemon_Mystery_Gift_Editor
             {
                 toolTipLegendButtonTriggers = new ToolTipLegendButtonTriggers();
 
-                this.PointToScreen(Mouse.GetPosition(this));
                 Point location_from_screen = buttonTriggersLegend.PointToScreen(new Point(0, 0));
 
                 toolTipLegendButtonTriggers.Left = location_from_screen.X;
@@ -522,9 +521,7 @@ namespace Pokemon_Mystery_Gift_Editor
             openFileDialog.Title = "Get ID from a Nintendo DS ROM";
             openFileDialog.Filter = "Nintendo DS ROM (*.nds)|*.nds";
 
-            Forms.DialogResult showDialogResult = openFileDialog.ShowDialog();
-
-            if (showDialogResult == Forms.DialogResult.OK)
+            if (openFileDialog.ShowDialog() == Forms.DialogResult.OK)
             {
                 Crc32 crc32 = new Crc32();
                 byte[] headerBytes = new byte[0x200];
@@ -671,13 +668,11 @@ namespace Pokemon_Mystery_Gift_Editor
                     {
                         // Each exported copy is built from RawData with the flag as its second
                         // argument. The entries in PGTs and PCDs are not replaced.
-                        PGT dp = new PGT(PGTs[i].RawData, setEgg);
-                        pgt.Add(dp);
+                        pgt.Add(new PGT(PGTs[i].RawData, setEgg));
                     }
                     else if (i >= 8 && selectedGiftsAndCards[i])
                     {
-                        PCD dp = new PCD(PCDs[i - 8].RawData, setEgg);
-                        pcd.Add(dp);
+                        pcd.Add(new PCD(PCDs[i - 8].RawData, setEgg));
                     }
                 }
                 #endregion
@@ -685,9 +680,8 @@ namespace Pokemon_Mystery_Gift_Editor
                 // selectedOptions[5] marks which custom IDs are checked, index-aligned with the
                 // custom lists.
                 ActionReplay ard = new ActionReplay(pgt.ToArray(), pcd.ToArray(), selectedOptions, customGameType.ToArray(), customGameRegion.ToArray(), customGameName.ToArray(), customGameId.ToArray(), TriggerCode);
-                int selectedFilterIndex = saveFileDialog.FilterIndex;
                 // FilterIndex is 1-based: 1 is XML, 2 is text.
-                switch (selectedFilterIndex)
+                switch (saveFileDialog.FilterIndex)
                 {
                     case 1: File.WriteAllText(saveFileDialog.FileName, ard.GeneratedXML); break;
                     case 2: File.WriteAllText(saveFileDialog.FileName, ard.GeneratedTXT); break;

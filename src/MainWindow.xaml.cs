@@ -290,8 +290,7 @@ namespace Pokemon_Mystery_Gift_Editor
                          "|Mystery Gift Files (*.pcd, *.pgt, *.pgf, *.pga)|*.pcd;*.pgt;*.pgf;*.pga" +
                          "|Save Files (*.sav, *.dsv, *.0, *.dat)|*.sav;*.dsv;*.0;*.dat";
             ofd.Multiselect = true;
-            bool? dialogResult = ofd.ShowDialog(this);
-            if (dialogResult == true)
+            if (ofd.ShowDialog(this) == true)
                 foreach (string fileName in ofd.FileNames)
                 {
                     FileInfo fileInfo = new FileInfo(fileName);
@@ -1096,8 +1095,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     SAV sav = file as SAV;
                     SaveFileDialog sfd = new SaveFileDialog();
                     sfd.Filter = "Pokémon Save File (*.sav, *.dsv, *.0, *.dat)|*.sav;*.dsv;*.0;*.dat";
-                    bool? dialogResult = sfd.ShowDialog();
-                    if (dialogResult == true)
+                    if (sfd.ShowDialog() == true)
                     {
                         bool reload = false;
                         if (sav.CheckSave(out reload))
@@ -1122,8 +1120,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     PCD pcd = file as PCD;
                     SaveFileDialog sfd = new SaveFileDialog();
                     sfd.Filter = "Pokémon Wonder Card File (*.pcd)|*.pcd";
-                    bool? dialogResult = sfd.ShowDialog();
-                    if (dialogResult == true)
+                    if (sfd.ShowDialog() == true)
                     {
                         File.WriteAllBytes(sfd.FileName, pcd.RawData);
                             
@@ -1137,8 +1134,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     PGT pgt = file as PGT;
                     SaveFileDialog sfd = new SaveFileDialog();
                     sfd.Filter = "Pokémon Gift File (*.pgt)|*.pgt";
-                    bool? dialogResult = sfd.ShowDialog();
-                    if (dialogResult == true)
+                    if (sfd.ShowDialog() == true)
                     {
                         File.WriteAllBytes(sfd.FileName, pgt.RawData);
                             
@@ -1153,8 +1149,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     PGF pgf = file as PGF;
                     SaveFileDialog sfd = new SaveFileDialog();
                     sfd.Filter = "Pokémon Mystery Gift File for Black/White (*.pgf)|*.pgf";
-                    bool? dialogResult = sfd.ShowDialog();
-                    if (dialogResult == true)
+                    if (sfd.ShowDialog() == true)
                     {
                         bool reload = false;
                         if (pgf.CheckSave(out reload))
@@ -1179,8 +1174,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     PGA pga = file as PGA;
                     SaveFileDialog sfd = new SaveFileDialog();
                     sfd.Filter = "Pokémon Mystery Gift Album for Black/White (*.pga)|*.pga";
-                    bool? dialogResult = sfd.ShowDialog();
-                    if (dialogResult == true)
+                    if (sfd.ShowDialog() == true)
                     {
                         bool reload = false;
                         if (pga.CheckSave(out reload))
@@ -1246,8 +1240,7 @@ namespace Pokemon_Mystery_Gift_Editor
         // Readme button
         private void buttonReadme_Click(object sender, RoutedEventArgs e)
         {
-            ProcessStartInfo procInfo = new ProcessStartInfo();
-            procInfo = new ProcessStartInfo(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\Readme.txt");
+            ProcessStartInfo procInfo = new ProcessStartInfo(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\Readme.txt");
 
             Process proc = new Process();
             proc.StartInfo = procInfo;

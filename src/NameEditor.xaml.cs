@@ -260,8 +260,7 @@ namespace Pokemon_Mystery_Gift_Editor
             Symbols symbols = new Symbols(Characters.CharTable);
             symbols.Owner = this;
 
-            bool? result = symbols.ShowDialog();
-            if (result == true)
+            if (symbols.ShowDialog() == true)
             {
                 // Inserts at the caret and raises TextChanged, which re-encodes the text. Slots
                 // beyond the array length are dropped by the encoding loop.

@@ -447,8 +447,7 @@ namespace Pokemon_Mystery_Gift_Editor
 
                 // DateTime throws ArgumentOutOfRangeException when the year is outside 1–9999, the
                 // month is outside 1–12 or the day is past the end of the month.
-                DateTime dt = new DateTime((int)numericTextBoxCardDateReceivedYear.Value, (int)numericTextBoxCardDateReceivedMonth.Value, (int)numericTextBoxCardDateReceivedDay.Value);
-                this.pcd.ReceivedDate = dt;
+                this.pcd.ReceivedDate = new DateTime((int)numericTextBoxCardDateReceivedYear.Value, (int)numericTextBoxCardDateReceivedMonth.Value, (int)numericTextBoxCardDateReceivedDay.Value);
                 this.ContentsHaveChanged(sender, new RoutedEventArgs());
             }
         }
@@ -472,8 +471,7 @@ namespace Pokemon_Mystery_Gift_Editor
             OpenFileDialog ofd = new OpenFileDialog();
             ofd.Title = "Import Pokémon File";
             ofd.Filter = "Pokémon Data File (*.pkm)|*.pkm|Encrypted Pokémon Data File (*.bin)|*.bin";
-            DialogResult result = ofd.ShowDialog();
-            if (result == DialogResult.OK)
+            if (ofd.ShowDialog() == DialogResult.OK)
             {
                 // If reading the file or the constructor throws, the assignment never happens and
                 // pcd.Pkm keeps its old creature. Size mismatches get a size report, and anything
@@ -513,8 +511,7 @@ namespace Pokemon_Mystery_Gift_Editor
             SaveFileDialog sfd = new SaveFileDialog();
             sfd.Title = "Export Pokémon File";
             sfd.Filter = "Pokémon Data File (*.pkm)|*.pkm|Encrypted Pokémon Data File (*.bin)|*.bin";
-            DialogResult result = sfd.ShowDialog();
-            if (result == DialogResult.OK)
+            if (sfd.ShowDialog() == DialogResult.OK)
             {
                 // The .pkm entry writes RawDataDecrypted and the .bin entry writes RawData.
                 switch (sfd.FilterIndex)

@@ -151,8 +151,7 @@ namespace Pokemon_Mystery_Gift_Editor
             OpenFileDialog OFD = new OpenFileDialog();
             OFD.Title = "Import Pokémon Mystery Gift File for Black/White";
             OFD.Filter = "Pokémon Mystery Gift File for Black/White (*.pgf)|*.pgf";
-            DialogResult result = OFD.ShowDialog();
-            if (result == System.Windows.Forms.DialogResult.OK)
+            if (OFD.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 // The gift is stored first so the combo labels and editor below read the new data
                 // before the change is reported.
@@ -168,8 +167,7 @@ namespace Pokemon_Mystery_Gift_Editor
             SaveFileDialog SFD = new SaveFileDialog();
             SFD.Title = "Export Pokémon Mystery Gift File for Black/White";
             SFD.Filter = "Pokémon Mystery Gift File for Black/White (*.pgf)|*.pgf";
-            DialogResult result = SFD.ShowDialog();
-            if (result == System.Windows.Forms.DialogResult.OK)
+            if (SFD.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 File.WriteAllBytes(SFD.FileName, CurrentGift.RawData);
             }

@@ -455,8 +455,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             Symbols symbolsWindow = new Symbols(Characters.CharTable);
             symbolsWindow.Owner = Window.GetWindow(this);
-            bool? result = symbolsWindow.ShowDialog();
-            if (result == true)
+            if (symbolsWindow.ShowDialog() == true)
             {
                 textBoxCardTitle.Text = textBoxCardTitle.Text.Insert(textBoxCardTitle.SelectionStart, symbolsWindow.SelectedSymbols);
                 ContentsHaveChanged(sender, new RoutedEventArgs());

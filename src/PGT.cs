@@ -102,17 +102,14 @@ namespace Pokemon_Mystery_Gift_Editor
             get
             {
                 byte[] data = GetRawData(_PGT_WonderCardNumber, 2, true);
-                int cardNumber = data[0] + (data[1] << 8);
 
-                return cardNumber;
+                return data[0] + (data[1] << 8);
             }
             set
             {
-                int cardNumber = value;
-
                 byte[] data = new byte[2];
-                data[0] = (byte)(cardNumber & 0xFF);
-                data[1] = (byte)((cardNumber >> 8) & 0xFF);
+                data[0] = (byte)(value & 0xFF);
+                data[1] = (byte)((value >> 8) & 0xFF);
 
                 SetRawData(_PGT_WonderCardNumber, data);
             }
@@ -122,17 +119,14 @@ namespace Pokemon_Mystery_Gift_Editor
             get
             {
                 byte[] data = GetRawData(_PGT_Value, 2, true);
-                int value = data[0] + (data[1] << 8);
 
-                return value;
+                return data[0] + (data[1] << 8);
             }
             set
             {
-                int newValue = value;
-
                 byte[] data = new byte[2];
-                data[0] = (byte)(newValue & 0xFF);
-                data[1] = (byte)((newValue >> 8) & 0xFF);
+                data[0] = (byte)(value & 0xFF);
+                data[1] = (byte)((value >> 8) & 0xFF);
 
                 SetRawData(_PGT_Value, data);
             }
@@ -144,14 +138,12 @@ namespace Pokemon_Mystery_Gift_Editor
             get
             {
                 byte[] data = GetRawData(_PGT_PKM, _PGT_PKM_Length, true);
-                PKM pkm = new PKM(data);
 
-                return pkm;
+                return new PKM(data);
             }
             set
             {
-                PKM pkm = value;
-                byte[] data = pkm.RawData;
+                byte[] data = value.RawData;
 
                 if (data.Length != _PGT_PKM_Length)
                 {
@@ -211,11 +203,6 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             byte[] data = new byte[_PGT_PKM_Length];
 
-            for (int i = 0; i < data.Length; i++)
-            {
-                data[i] = 0;
-            }
-
             SetRawData(_PGT_PKM, data);
         }
 
@@ -265,8 +252,7 @@ namespace Pokemon_Mystery_Gift_Editor
             switch (gameType)
             {
                 case Enums.GameType.DiamondPearl:
-                    uint DPOffset1 = _PGT_AR_DP_OffsetMem2 + 0xB0000000;
-                    ARCode += (0xB0000000 + startOffset).ToString("X").PadLeft(8, '0') + " 00000000\r\n" + DPOffset1.ToString("X").PadLeft(8, '0') + " 00000000\r\n";
+                    ARCode += (0xB0000000 + startOffset).ToString("X").PadLeft(8, '0') + " 00000000\r\n" + (_PGT_AR_DP_OffsetMem2 + 0xB0000000).ToString("X").PadLeft(8, '0') + " 00000000\r\n";
 
                     // Only Diamond/Pearl writes the per-slot active word, 4 bytes per slot.
                     // Platinum and HeartGold/SoulSilver ignore wonderCardActive.
@@ -274,14 +260,12 @@ namespace Pokemon_Mystery_Gift_Editor
                     ARCode += (0xE0000000 + (_PGT_AR_DP_Offset_Start) + (_PGT_Length * number)).ToString("X").PadLeft(8, '0') + " " + (_PGT_Length).ToString("X").PadLeft(8, '0') + "\r\n";
                     break;
                 case Enums.GameType.Platinum:
-                    uint PtOffset1 = 0xB0000000 + (startOffset);
-                    ARCode += PtOffset1.ToString("X").PadLeft(8, '0') + " 00000000\r\n";
+                    ARCode += (0xB0000000 + startOffset).ToString("X").PadLeft(8, '0') + " 00000000\r\n";
 
                     ARCode += (0xE0000000 + (_PGT_AR_Pt_Offset_Start) + (_PGT_Length * number)).ToString("X").PadLeft(8, '0') + " " + (_PGT_Length).ToString("X").PadLeft(8, '0') + "\r\n";
                     break;
                 case Enums.GameType.HeartGoldSoulSilver:
-                    uint HGSSOffset1 = 0xB0000000 + (startOffset);
-                    ARCode += HGSSOffset1.ToString("X").PadLeft(8, '0') + " 00000000\r\n";
+                    ARCode += (0xB0000000 + startOffset).ToString("X").PadLeft(8, '0') + " 00000000\r\n";
 
                     ARCode += (0xE0000000 + (_PGT_AR_HGSS_Offset_Start) + (_PGT_Length * number)).ToString("X").PadLeft(8, '0') + " " + (_PGT_Length).ToString("X").PadLeft(8, '0') + "\r\n";
                     break;

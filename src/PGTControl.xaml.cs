@@ -229,8 +229,7 @@ namespace Pokemon_Mystery_Gift_Editor
             System.Windows.Forms.OpenFileDialog d = new System.Windows.Forms.OpenFileDialog();
             d.Title = "Import Pokémon File";
             d.Filter = "Pokémon Data File (*.pkm)|*.pkm|Encrypted Pokémon Data File (*.bin)|*.bin";
-            var dr = d.ShowDialog();
-            if (dr == System.Windows.Forms.DialogResult.OK)
+            if (d.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 try
                 {
@@ -266,8 +265,7 @@ namespace Pokemon_Mystery_Gift_Editor
             System.Windows.Forms.SaveFileDialog d = new System.Windows.Forms.SaveFileDialog();
             d.Title = "Export Pokémon File";
             d.Filter = "Pokémon Data File (*.pkm)|*.pkm|Encrypted Pokémon Data File (*.bin)|*.bin";
-            var dr = d.ShowDialog();
-            if (dr == System.Windows.Forms.DialogResult.OK)
+            if (d.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 // The format follows the chosen filter: .pkm gets decrypted bytes, .bin gets
                 // RawData as stored.

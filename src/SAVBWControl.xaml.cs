@@ -47,8 +47,7 @@ namespace Pokemon_Mystery_Gift_Editor
             OpenFileDialog OFD = new OpenFileDialog();
             OFD.Title = "Import Pokémon Mystery Gift Album for Black/White";
             OFD.Filter = "Pokémon Mystery Gift Album for Black/White (*.pga)|*.pga";
-            DialogResult result = OFD.ShowDialog();
-            if (result == System.Windows.Forms.DialogResult.OK)
+            if (OFD.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 // Replaces the whole album in the save. The GUI is then refreshed from the save,
                 // not from the file.
@@ -63,8 +62,7 @@ namespace Pokemon_Mystery_Gift_Editor
             SaveFileDialog SFD = new SaveFileDialog();
             SFD.Title = "Export Pokémon Mystery Gift Album for Black/White";
             SFD.Filter = "Pokémon Mystery Gift Album for Black/White (*.pga)|*.pga";
-            DialogResult result = SFD.ShowDialog();
-            if (result == System.Windows.Forms.DialogResult.OK)
+            if (SFD.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 // Exports the album's decrypted bytes.
                 File.WriteAllBytes(SFD.FileName, Sav.GetPGA().RawDataDecrypted);

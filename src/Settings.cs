@@ -308,18 +308,13 @@ namespace Pokemon_Mystery_Gift_Editor
 
             public string[][] ParseArrayArray()
             {
-                // Rows are split by '|' and cells by ','; the copy loop keeps each row's own
-                // length, so rows may be ragged.
+                // Rows are split by '|' and cells by ','; each row keeps its own length, so rows
+                // may be ragged.
                 string[] stringArray = Value.Split('|');
                 string[][] stringArrayArray = new string[stringArray.Length][];
                 for (int i = 0; i < stringArrayArray.Length; i++)
                 {
-                    string[] stringArray2 = stringArray[i].Split(',');
-                    stringArrayArray[i] = new string[stringArray2.Length];
-                    for (int j = 0; j < stringArrayArray[i].Length; j++)
-                    {
-                        stringArrayArray[i][j] = stringArray2[j];
-                    }
+                    stringArrayArray[i] = stringArray[i].Split(',');
                 }
                 return stringArrayArray;
             }
