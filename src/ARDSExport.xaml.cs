@@ -188,7 +188,7 @@ namespace Pokemon_Mystery_Gift_Editor
             #region Hide Button That Has Default For Japanese Releases If Not Japanese D/P
             if (this.gameCountry != GameCountry.JP)
             {
-                buttonGameDefaults.Visibility = System.Windows.Visibility.Collapsed;
+                buttonGameDefaults.Visibility = Visibility.Collapsed;
             }
             #endregion
 
@@ -851,7 +851,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     // or disabled, matching export.
                     if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || !stackPanelGiftsAndCards.Children[11].IsEnabled)
                     {
-                        if (pgt.GiftType != Enums.GiftType.None)
+                        if (pgt.GiftType != GiftType.None)
                         {
                             pgt.Active = true;
                         }
@@ -865,7 +865,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     PCD pcd = new PCD(PCDs[comboBoxARDSPreviewType.SelectedIndex - 8].RawData, PCDs[comboBoxARDSPreviewType.SelectedIndex - 8].Active);
                     if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || !stackPanelGiftsAndCards.Children[11].IsEnabled)
                     {
-                        if (pcd.GiftType != Enums.GiftType.None)
+                        if (pcd.GiftType != GiftType.None)
                         {
                             pcd.Active = true;
                         }
@@ -885,7 +885,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     PGT pgt = new PGT(PGTs[comboBoxARDSPreviewType.SelectedIndex].RawData, PGTs[comboBoxARDSPreviewType.SelectedIndex].Active);
                     if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || !stackPanelGiftsAndCards.Children[11].IsEnabled)
                     {
-                        if (pgt.GiftType != Enums.GiftType.None)
+                        if (pgt.GiftType != GiftType.None)
                         {
                             pgt.Active = true;
                         }
@@ -898,7 +898,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     PCD pcd = new PCD(PCDs[comboBoxARDSPreviewType.SelectedIndex - 1].RawData, PCDs[comboBoxARDSPreviewType.SelectedIndex - 1].Active);
                     if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || !stackPanelGiftsAndCards.Children[11].IsEnabled)
                     {
-                        if (pcd.GiftType != Enums.GiftType.None)
+                        if (pcd.GiftType != GiftType.None)
                         {
                             pcd.Active = true;
                         }

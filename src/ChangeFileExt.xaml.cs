@@ -57,7 +57,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     info.Verb = "runas";
                     // The flags go as a decimal uint, which the elevated instance must parse back
                     // into FileExtCOM.
-                    info.Arguments = System.String.Format("/changeregext {0}", (uint)FileExts);
+                    info.Arguments = string.Format("/changeregext {0}", (uint)FileExts);
                     info.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                     System.Diagnostics.Process process = new System.Diagnostics.Process();
                     process.StartInfo = info;

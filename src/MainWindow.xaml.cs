@@ -284,7 +284,7 @@ namespace Pokemon_Mystery_Gift_Editor
         // Open/New/Save button handles
         private void buttonOpen_Click(object sender, RoutedEventArgs e)
         {
-            Microsoft.Win32.OpenFileDialog ofd = new Microsoft.Win32.OpenFileDialog();
+            OpenFileDialog ofd = new OpenFileDialog();
             ofd.Title = "Open Mystery Gifts and/or Save Files";
             ofd.Filter = "All Supported Files (*.pcd, *.pgt, *.pgf, *.pga, *.sav, *.dsv, *.0, *.dat)|*.pcd;*.pgt;*.pgf;*.pga;*.sav;*.dsv;*.0;*.dat" +
                          "|Mystery Gift Files (*.pcd, *.pgt, *.pgf, *.pga)|*.pcd;*.pgt;*.pgf;*.pga" +

@@ -141,7 +141,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 OnKeyDown(keyEventArgs);
             }
         }
-        protected override void OnKeyDown(System.Windows.Input.KeyEventArgs e)
+        protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
             NumberFormatInfo numberFormatInfo = CultureInfo.CurrentCulture.NumberFormat;
@@ -197,7 +197,7 @@ namespace Pokemon_Mystery_Gift_Editor
             {
                 double tempValue = 0;
                 if (hexadecimal)
-                    tempValue = Int64.Parse(Text, System.Globalization.NumberStyles.AllowHexSpecifier);
+                    tempValue = Int64.Parse(Text, NumberStyles.AllowHexSpecifier);
                 else
                     tempValue = Double.Parse(Text);
                 // Clamping only applies when Limit names that bound, so MinValue and MaxValue are

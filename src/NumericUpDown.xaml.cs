@@ -188,7 +188,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 OnKeyDown(keyEventArgs);
             }
         }
-        protected override void OnKeyDown(System.Windows.Input.KeyEventArgs e)
+        protected override void OnKeyDown(KeyEventArgs e)
         {
             // With arrow keys on, Up and Down step the value and every other key is left
             // unprocessed here; base handling only runs when arrow keys are off.

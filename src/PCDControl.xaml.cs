@@ -732,7 +732,7 @@ namespace Pokemon_Mystery_Gift_Editor
                         ImageData = Functions.RemoveChunkFromPngImage(ImageData, "zTXt");
 
                         // FileMode.Create overwrites an existing file.
-                        using (System.IO.Stream stream = System.IO.File.Open(sfd.FileName, System.IO.FileMode.Create))
+                        using (Stream stream = File.Open(sfd.FileName, FileMode.Create))
                             stream.Write(ImageData, 0, ImageData.Length);
                         msImage.Close();
                         break;

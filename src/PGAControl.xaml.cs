@@ -72,16 +72,16 @@ namespace Pokemon_Mystery_Gift_Editor
             {
                 if (value)
                 {
-                    imageIcon1.Visibility = System.Windows.Visibility.Visible;
-                    imageIcon2.Visibility = System.Windows.Visibility.Visible;
-                    labelInformation.Visibility = System.Windows.Visibility.Visible;
+                    imageIcon1.Visibility = Visibility.Visible;
+                    imageIcon2.Visibility = Visibility.Visible;
+                    labelInformation.Visibility = Visibility.Visible;
                     grid.Margin = new Thickness(grid.Margin.Left, 0, grid.Margin.Right, grid.Margin.Bottom);
                 }
                 else
                 {
-                    imageIcon1.Visibility = System.Windows.Visibility.Hidden;
-                    imageIcon2.Visibility = System.Windows.Visibility.Hidden;
-                    labelInformation.Visibility = System.Windows.Visibility.Hidden;
+                    imageIcon1.Visibility = Visibility.Hidden;
+                    imageIcon2.Visibility = Visibility.Hidden;
+                    labelInformation.Visibility = Visibility.Hidden;
                     // Hidden still reserves layout space, so a negative top margin of icon top
                     // margin plus height pulls the grid up over it. With Margin 0 and Height 32
                     // this gives -32.
@@ -151,7 +151,7 @@ namespace Pokemon_Mystery_Gift_Editor
             OpenFileDialog OFD = new OpenFileDialog();
             OFD.Title = "Import Pokémon Mystery Gift File for Black/White";
             OFD.Filter = "Pokémon Mystery Gift File for Black/White (*.pgf)|*.pgf";
-            if (OFD.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (OFD.ShowDialog() == DialogResult.OK)
             {
                 // The gift is stored first so the combo labels and editor below read the new data
                 // before the change is reported.
@@ -167,7 +167,7 @@ namespace Pokemon_Mystery_Gift_Editor
             SaveFileDialog SFD = new SaveFileDialog();
             SFD.Title = "Export Pokémon Mystery Gift File for Black/White";
             SFD.Filter = "Pokémon Mystery Gift File for Black/White (*.pgf)|*.pgf";
-            if (SFD.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (SFD.ShowDialog() == DialogResult.OK)
             {
                 File.WriteAllBytes(SFD.FileName, CurrentGift.RawData);
             }

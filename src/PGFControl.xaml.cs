@@ -427,7 +427,7 @@ namespace Pokemon_Mystery_Gift_Editor
             {
                 // The text box brushes are read from the first merged application dictionary. The
                 // colour keys below must exist there.
-                ResourceDictionary resourceDictionary = System.Windows.Application.Current.Resources.MergedDictionaries[0];
+                ResourceDictionary resourceDictionary = Application.Current.Resources.MergedDictionaries[0];
 
                 try
                 {

@@ -47,7 +47,7 @@ namespace Pokemon_Mystery_Gift_Editor
             OpenFileDialog OFD = new OpenFileDialog();
             OFD.Title = "Import Pokémon Mystery Gift Album for Black/White";
             OFD.Filter = "Pokémon Mystery Gift Album for Black/White (*.pga)|*.pga";
-            if (OFD.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (OFD.ShowDialog() == DialogResult.OK)
             {
                 // Replaces the whole album in the save. The GUI is then refreshed from the save,
                 // not from the file.
@@ -62,7 +62,7 @@ namespace Pokemon_Mystery_Gift_Editor
             SaveFileDialog SFD = new SaveFileDialog();
             SFD.Title = "Export Pokémon Mystery Gift Album for Black/White";
             SFD.Filter = "Pokémon Mystery Gift Album for Black/White (*.pga)|*.pga";
-            if (SFD.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (SFD.ShowDialog() == DialogResult.OK)
             {
                 // Exports the album's decrypted bytes.
                 File.WriteAllBytes(SFD.FileName, Sav.GetPGA().RawDataDecrypted);
