@@ -50,7 +50,7 @@ namespace Pokemon_Mystery_Gift_Editor
         /// call is ignored, so closing the window any other way leaves newFileType at its last
         /// value, None on a fresh dialog.
         /// </summary>
-        public NewFileType ShowDialog()
+        public new NewFileType ShowDialog()
         {
             base.ShowDialog();
             return newFileType;

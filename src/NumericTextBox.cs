@@ -17,7 +17,6 @@ namespace Pokemon_Mystery_Gift_Editor
     public class NumericTextBox : TextBox
     {
         #region Declaration
-        private EventHandler valueChangedEvent;
         private double value;
         private LimitType limit;
         private double minValue;
@@ -71,39 +70,13 @@ namespace Pokemon_Mystery_Gift_Editor
         }
         #endregion Constructor
         #region Events
-        public event EventHandler ValueChanged
-        {
-            add
-            {
-                EventHandler handler = valueChangedEvent;
-                EventHandler eventHandler;
-                // Lock-free add: retries the combine until no other thread swapped the delegate in
-                // between.
-                do
-                {
-                    eventHandler = handler;
-                    EventHandler temp = (EventHandler)Delegate.Combine(eventHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref valueChangedEvent, temp, eventHandler);
-                } while (handler != eventHandler);
-            }
-            remove
-            {
-                EventHandler handler = valueChangedEvent;
-                EventHandler eventHandler;
-                do
-                {
-                    eventHandler = handler;
-                    EventHandler temp = (EventHandler)Delegate.Remove(eventHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref valueChangedEvent, temp, eventHandler);
-                } while (handler != eventHandler);
-            }
-        }
+        public event EventHandler ValueChanged;
         protected virtual void OnValueChanged(EventArgs e)
         {
             // Listeners are not called before the control is loaded, so values set during
             // construction or XAML setup raise no event.
-            if (valueChangedEvent != null && IsLoaded)
-                valueChangedEvent(this, e);
+            if (ValueChanged != null && IsLoaded)
+                ValueChanged(this, e);
         }
         #endregion Events
         #region Properties

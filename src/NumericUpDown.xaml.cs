@@ -146,7 +146,7 @@ namespace Pokemon_Mystery_Gift_Editor
         private int increment = 1;
         [DefaultValue(1)]
         [Category("Common"), Browsable(true)]
-        public new int Increment
+        public int Increment
         {
             get
             {
@@ -211,10 +211,5 @@ namespace Pokemon_Mystery_Gift_Editor
             }
         }
         #endregion Handle Key Down
-
-        private void UserControl_MouseWheel(object sender, MouseWheelEventArgs e)
-        {
-            
-        }
     }
 }
