@@ -124,18 +124,18 @@ namespace Pokemon_Mystery_Gift_Editor
             // stored state.
             if (selected != null)
             {
-                for (int checkBoxGameBox = 0; checkBoxGameBox < selected.Length; checkBoxGameBox++)
+                for (int panelIndex = 0; panelIndex < selected.Length; panelIndex++)
                 {
-                    for (int checkBoxGameBoxSub = 0; checkBoxGameBoxSub < selected[checkBoxGameBox].Length; checkBoxGameBoxSub++)
+                    for (int boxIndex = 0; boxIndex < selected[panelIndex].Length; boxIndex++)
                     {
-                        switch (checkBoxGameBox)
+                        switch (panelIndex)
                         {
-                            case 0: ((CheckBox)stackPanelDiamond.Children[checkBoxGameBoxSub]).IsChecked = selected[checkBoxGameBox][checkBoxGameBoxSub]; break;
-                            case 1: ((CheckBox)stackPanelPearl.Children[checkBoxGameBoxSub]).IsChecked = selected[checkBoxGameBox][checkBoxGameBoxSub]; break;
-                            case 2: ((CheckBox)stackPanelPlatinum.Children[checkBoxGameBoxSub]).IsChecked = selected[checkBoxGameBox][checkBoxGameBoxSub]; break;
-                            case 3: ((CheckBox)stackPanelHeartGold.Children[checkBoxGameBoxSub]).IsChecked = selected[checkBoxGameBox][checkBoxGameBoxSub]; break;
-                            case 4: ((CheckBox)stackPanelSoulSilver.Children[checkBoxGameBoxSub]).IsChecked = selected[checkBoxGameBox][checkBoxGameBoxSub]; break;
-                            case 5: ((CheckBox)stackPanelCustomIds.Children[checkBoxGameBoxSub]).IsChecked = selected[checkBoxGameBox][checkBoxGameBoxSub]; break;
+                            case 0: ((CheckBox)stackPanelDiamond.Children[boxIndex]).IsChecked = selected[panelIndex][boxIndex]; break;
+                            case 1: ((CheckBox)stackPanelPearl.Children[boxIndex]).IsChecked = selected[panelIndex][boxIndex]; break;
+                            case 2: ((CheckBox)stackPanelPlatinum.Children[boxIndex]).IsChecked = selected[panelIndex][boxIndex]; break;
+                            case 3: ((CheckBox)stackPanelHeartGold.Children[boxIndex]).IsChecked = selected[panelIndex][boxIndex]; break;
+                            case 4: ((CheckBox)stackPanelSoulSilver.Children[boxIndex]).IsChecked = selected[panelIndex][boxIndex]; break;
+                            case 5: ((CheckBox)stackPanelCustomIds.Children[boxIndex]).IsChecked = selected[panelIndex][boxIndex]; break;
                             default:
                                 break;
                         }
@@ -192,7 +192,7 @@ namespace Pokemon_Mystery_Gift_Editor
             }
             #endregion
 
-            #region Enable/Disable Requirement To Switch Console Language In New Leaf
+            #region Enable/Disable The Activate Box
             // The activate box (index 11) is usable only for DiamondPearl and HeartGoldSoulSilver.
             // When it is disabled, export and preview behave as if it were checked.
             if (this.gameType != GameType.DiamondPearl && this.gameType != GameType.HeartGoldSoulSilver)
@@ -415,11 +415,11 @@ namespace Pokemon_Mystery_Gift_Editor
             {
                 toolTipLegendButtonTriggers = new ToolTipLegendButtonTriggers();
 
-                Point location_from_screen = buttonTriggersLegend.PointToScreen(new Point(0, 0));
+                Point locationOnScreen = buttonTriggersLegend.PointToScreen(new Point(0, 0));
 
-                toolTipLegendButtonTriggers.Left = location_from_screen.X;
+                toolTipLegendButtonTriggers.Left = locationOnScreen.X;
                 // Height is the 22 set in XAML, so the popup sits directly under the button.
-                toolTipLegendButtonTriggers.Top = location_from_screen.Y + buttonTriggersLegend.Height;
+                toolTipLegendButtonTriggers.Top = locationOnScreen.Y + buttonTriggersLegend.Height;
                 toolTipLegendButtonTriggers.Owner = this;
                 toolTipLegendButtonTriggers.Show();
                 // Focus goes back to the dialog after the popup window shows.
@@ -629,8 +629,8 @@ namespace Pokemon_Mystery_Gift_Editor
             if (saveFileDialog.ShowDialog() == true)
             {
                 #region Add Data To Lists
-                List<PGT> pgt = new List<PGT>();
-                List<PCD> pcd = new List<PCD>();
+                List<PGT> exportedGifts = new List<PGT>();
+                List<PCD> exportedCards = new List<PCD>();
 
                 selectedOptions = new bool[6][];
                 selectedOptions[0] = new bool[stackPanelDiamond.Children.Count]; for (int i = 0; i < stackPanelDiamond.Children.Count; i++) { selectedOptions[0][i] = ((CheckBox)stackPanelDiamond.Children[i]).IsChecked == true; }
@@ -649,7 +649,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 // slot.
                 for (int i = 0; i < selectedGiftsAndCards.Length - 1; i++)
                 {
-                    bool setEgg = false;
+                    bool active = false;
                     // The flag is set when the activate box is disabled, when it is checked, or
                     // when the game is neither DiamondPearl nor HeartGoldSoulSilver, as in the
                     // preview. It is set only for slots holding a gift.
@@ -660,7 +660,7 @@ namespace Pokemon_Mystery_Gift_Editor
                         if ((i < 8 && PGTs != null && PGTs[i].GiftType != GiftType.None)
                             || (i >= 8 && PCDs != null && PCDs[i - 8].GiftType != GiftType.None))
                         {
-                            setEgg = true;
+                            active = true;
                         }
                     }
 
@@ -668,18 +668,18 @@ namespace Pokemon_Mystery_Gift_Editor
                     {
                         // Each exported copy is built from RawData with the flag as its second
                         // argument. The entries in PGTs and PCDs are not replaced.
-                        pgt.Add(new PGT(PGTs[i].RawData, setEgg));
+                        exportedGifts.Add(new PGT(PGTs[i].RawData, active));
                     }
                     else if (i >= 8 && selectedGiftsAndCards[i])
                     {
-                        pcd.Add(new PCD(PCDs[i - 8].RawData, setEgg));
+                        exportedCards.Add(new PCD(PCDs[i - 8].RawData, active));
                     }
                 }
                 #endregion
 
                 // selectedOptions[5] marks which custom IDs are checked, index-aligned with the
                 // custom lists.
-                ActionReplay ard = new ActionReplay(pgt.ToArray(), pcd.ToArray(), selectedOptions, customGameType.ToArray(), customGameRegion.ToArray(), customGameName.ToArray(), customGameId.ToArray(), TriggerCode);
+                ActionReplay ard = new ActionReplay(exportedGifts.ToArray(), exportedCards.ToArray(), selectedOptions, customGameType.ToArray(), customGameRegion.ToArray(), customGameName.ToArray(), customGameId.ToArray(), TriggerCode);
                 // FilterIndex is 1-based: 1 is XML, 2 is text.
                 switch (saveFileDialog.FilterIndex)
                 {

@@ -185,15 +185,15 @@ namespace Pokemon_Mystery_Gift_Editor
         /// </summary>
         /// <param name="pgts">The Mystery Gift Data that will be contained in the saveslots</param>
         /// <param name="pcds">The Pokemon Card Data that will be contained in the saveslots</param>
-        /// <param name="gameTypes">All of the games that should be included in the saveslots</param>
+        /// <param name="selectedGames">All of the games that should be included in the saveslots</param>
         /// <param name="trigger">The trigger that will be used</param>
-        public ActionReplay(PGT[] pgts, PCD[] pcds, bool[][] gameTypes, Enums.GameType[] customGameType, Enums.GameRegion[] customGameRegion, string[] customGameName, string[] customGameId, string trigger)
+        public ActionReplay(PGT[] pgts, PCD[] pcds, bool[][] selectedGames, Enums.GameType[] customGameType, Enums.GameRegion[] customGameRegion, string[] customGameName, string[] customGameId, string trigger)
         {
-            // Only this constructor sets GameTypes and the custom arrays. The other two therefore
+            // Only this constructor sets SelectedGames and the custom arrays. The other two therefore
             // get "" from GeneratedXML and GeneratedTXT. Number stays 0, so slots count from 0.
             this.PGTs = pgts;
             this.PCDs = pcds;
-            this.GameTypes = gameTypes;
+            this.SelectedGames = selectedGames;
             this.CustomGameType = customGameType;
             this.CustomGameRegion = customGameRegion;
             this.CustomGameName = customGameName;
@@ -249,7 +249,7 @@ namespace Pokemon_Mystery_Gift_Editor
         /// Each row needs a flag per edition name, which is nine per row as the tables stand. Row 5
         /// holds a flag per custom game ID; unticked ones are left out like unticked editions.
         /// </summary>
-        public bool[][] GameTypes
+        public bool[][] SelectedGames
         {
             get;
             set;
@@ -300,7 +300,7 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             get
             {
-                if (this.GameTypes == null)
+                if (this.SelectedGames == null)
                 {
                     return "";
                 }
@@ -308,15 +308,15 @@ namespace Pokemon_Mystery_Gift_Editor
                 // the writer, not from the settings. That is why the writer itself is built with
                 // UTF-8.
                 StringWriter sw = new StringWriterWithEncoding(Encoding.UTF8);
-                XmlWriterSettings xrSettings = new XmlWriterSettings();
-                xrSettings.Indent = true;
-                xrSettings.Encoding = Encoding.UTF8;
-                xrSettings.NewLineOnAttributes = true;
-                XmlWriter xr = XmlWriter.Create(sw, xrSettings);
-                xr.WriteStartDocument();
-                xr.WriteStartElement("codelist");
-                xr.WriteElementString("name", "Pokemon Mystery Gift Editor Created");
-                // The case order must match the row order of GameTypes. Diamond and Pearl share
+                XmlWriterSettings writerSettings = new XmlWriterSettings();
+                writerSettings.Indent = true;
+                writerSettings.Encoding = Encoding.UTF8;
+                writerSettings.NewLineOnAttributes = true;
+                XmlWriter writer = XmlWriter.Create(sw, writerSettings);
+                writer.WriteStartDocument();
+                writer.WriteStartElement("codelist");
+                writer.WriteElementString("name", "Pokemon Mystery Gift Editor Created");
+                // The case order must match the row order of SelectedGames. Diamond and Pearl share
                 // one offset table, as do HeartGold and SoulSilver.
                 for (int i = 0; i < 5; i++)
                 {
@@ -342,37 +342,37 @@ namespace Pokemon_Mystery_Gift_Editor
                         // Flags are indexed by position among non-empty names. Every name in the
                         // tables is non-empty, so that position equals ii. An edition with no known
                         // offset is left out, as GeneratedRAW refuses it.
-                        if (!this.GameTypes[i][ii - nonNamesCount] || names[ii].Length == 0 || offsets[ii] == 0x00000000)
+                        if (!this.SelectedGames[i][ii - nonNamesCount] || names[ii].Length == 0 || offsets[ii] == 0x00000000)
                         {
                             continue;
                         }
-                        xr.WriteStartElement("game");
-                        xr.WriteElementString("name", names[ii]);
-                        xr.WriteElementString("gameid", ids[ii]);
+                        writer.WriteStartElement("game");
+                        writer.WriteElementString("name", names[ii]);
+                        writer.WriteElementString("gameid", ids[ii]);
                         // Every gift and card is written. Active is handed to ARCode rather than
                         // used to skip an entry.
                         for (int iii = 0; iii < this.PGTs.Length; iii++)
                         {
-                            xr.WriteStartElement("cheat");
-                            xr.WriteElementString("name", "Gift " + (iii + 1 + this.Number) + ": " + this.PGTs[iii].Name);
-                            xr.WriteElementString("codes", this.PGTs[iii].ARCode(gameType, offsets[ii], iii + this.Number, this.Trigger, this.PGTs[iii].Active));
-                            xr.WriteEndElement();
+                            writer.WriteStartElement("cheat");
+                            writer.WriteElementString("name", "Gift " + (iii + 1 + this.Number) + ": " + this.PGTs[iii].Name);
+                            writer.WriteElementString("codes", this.PGTs[iii].ARCode(gameType, offsets[ii], iii + this.Number, this.Trigger, this.PGTs[iii].Active));
+                            writer.WriteEndElement();
                         }
                         for (int iii = 0; iii < this.PCDs.Length; iii++)
                         {
-                            xr.WriteStartElement("cheat");
-                            xr.WriteElementString("name", "Card " + (iii + 1 + this.Number) + ": " + this.PCDs[iii].Name);
-                            xr.WriteElementString("codes", this.PCDs[iii].ARCode(gameType, offsets[ii], iii + this.Number, this.Trigger, this.PCDs[iii].Active));
-                            xr.WriteEndElement();
+                            writer.WriteStartElement("cheat");
+                            writer.WriteElementString("name", "Card " + (iii + 1 + this.Number) + ": " + this.PCDs[iii].Name);
+                            writer.WriteElementString("codes", this.PCDs[iii].ARCode(gameType, offsets[ii], iii + this.Number, this.Trigger, this.PCDs[iii].Active));
+                            writer.WriteEndElement();
                         }
-                        xr.WriteEndElement();
+                        writer.WriteEndElement();
                     }
                 }
                 // The region value indexes the offset table directly, so it must lie in 0..8. A
                 // type outside the three families leaves the offset at 0.
                 for (int i = 0; i < this.CustomGameType.Length; i++)
                 {
-                    if (!this.GameTypes[5][i])
+                    if (!this.SelectedGames[5][i])
                     {
                         continue;
                     }
@@ -387,29 +387,29 @@ namespace Pokemon_Mystery_Gift_Editor
                         case Enums.GameType.Platinum: offset = ActionReplay._Pt_MemOffset[(int)region]; break;
                         case Enums.GameType.HeartGoldSoulSilver: offset = ActionReplay._HGSS_MemOffset[(int)region]; break;
                     }
-                    xr.WriteStartElement("game");
-                    xr.WriteElementString("name", name);
-                    xr.WriteElementString("gameid", id);
+                    writer.WriteStartElement("game");
+                    writer.WriteElementString("name", name);
+                    writer.WriteElementString("gameid", id);
                     for (int ii = 0; ii < this.PGTs.Length; ii++)
                     {
-                        xr.WriteStartElement("cheat");
-                        xr.WriteElementString("name", "Gift " + (ii + 1 + this.Number) + ": " + this.PGTs[ii].Name);
-                        xr.WriteElementString("codes", this.PGTs[ii].ARCode(gameType, offset, ii + this.Number, this.Trigger, this.PGTs[ii].Active));
-                        xr.WriteEndElement();
+                        writer.WriteStartElement("cheat");
+                        writer.WriteElementString("name", "Gift " + (ii + 1 + this.Number) + ": " + this.PGTs[ii].Name);
+                        writer.WriteElementString("codes", this.PGTs[ii].ARCode(gameType, offset, ii + this.Number, this.Trigger, this.PGTs[ii].Active));
+                        writer.WriteEndElement();
                     }
                     for (int ii = 0; ii < this.PCDs.Length; ii++)
                     {
-                        xr.WriteStartElement("cheat");
-                        xr.WriteElementString("name", "Card " + (ii + 1 + this.Number) + ": " + this.PCDs[ii].Name);
-                        xr.WriteElementString("codes", this.PCDs[ii].ARCode(gameType, offset, ii + this.Number, this.Trigger, this.PCDs[ii].Active));
-                        xr.WriteEndElement();
+                        writer.WriteStartElement("cheat");
+                        writer.WriteElementString("name", "Card " + (ii + 1 + this.Number) + ": " + this.PCDs[ii].Name);
+                        writer.WriteElementString("codes", this.PCDs[ii].ARCode(gameType, offset, ii + this.Number, this.Trigger, this.PCDs[ii].Active));
+                        writer.WriteEndElement();
                     }
-                    xr.WriteEndElement();
+                    writer.WriteEndElement();
                 }
-                xr.WriteEndElement();
+                writer.WriteEndElement();
                 // Close flushes the writer into sw. Reading sw before this point would miss the
                 // end of the document.
-                xr.Close();
+                writer.Close();
                 return sw.ToString();
             }
         }
@@ -420,13 +420,13 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             get
             {
-                if (this.GameTypes == null)
+                if (this.SelectedGames == null)
                 {
                     return "";
                 }
                 // Text layout: a "!!!" line holds the edition name and a "!!" line its ID. Each
                 // "::" line names a cheat and is followed by its code. Lines end in CRLF.
-                string sb = "";
+                string text = "";
                 for (int i = 0; i < 5; i++)
                 {
                     string[] names = null;
@@ -448,32 +448,32 @@ namespace Pokemon_Mystery_Gift_Editor
                         {
                             nonNamesCount++;
                         }
-                        if (!this.GameTypes[i][ii - nonNamesCount] || names[ii].Length == 0 || offsets[ii] == 0x00000000)
+                        if (!this.SelectedGames[i][ii - nonNamesCount] || names[ii].Length == 0 || offsets[ii] == 0x00000000)
                         {
                             continue;
                         }
-                        sb += "!!!" + names[ii] + "\r\n";
-                        sb += "!!" + ids[ii] + "\r\n\r\n";
+                        text += "!!!" + names[ii] + "\r\n";
+                        text += "!!" + ids[ii] + "\r\n\r\n";
                         for (int iii = 0; iii < this.PGTs.Length; iii++)
                         {
-                            sb += "::" + "Gift " + (iii + 1 + this.Number) + ": " + this.PGTs[iii].Name + "\r\n";
-                            sb += this.PGTs[iii].ARCode(gameType, offsets[ii], iii + this.Number, this.Trigger, this.PGTs[iii].Active);
-                            sb += "\r\n\r\n";
+                            text += "::" + "Gift " + (iii + 1 + this.Number) + ": " + this.PGTs[iii].Name + "\r\n";
+                            text += this.PGTs[iii].ARCode(gameType, offsets[ii], iii + this.Number, this.Trigger, this.PGTs[iii].Active);
+                            text += "\r\n\r\n";
                         }
                         for (int iii = 0; iii < this.PCDs.Length; iii++)
                         {
-                            sb += "::" + "Card " + (iii + 1 + this.Number) + ": " + this.PCDs[iii].Name + "\r\n";
-                            sb += this.PCDs[iii].ARCode(gameType, offsets[ii], iii + this.Number, this.Trigger, this.PCDs[iii].Active);
-                            sb += "\r\n\r\n";
+                            text += "::" + "Card " + (iii + 1 + this.Number) + ": " + this.PCDs[iii].Name + "\r\n";
+                            text += this.PCDs[iii].ARCode(gameType, offsets[ii], iii + this.Number, this.Trigger, this.PCDs[iii].Active);
+                            text += "\r\n\r\n";
                         }
-                        sb += "\r\n";
+                        text += "\r\n";
                     }
                 }
                 // Custom entries follow the same rules as in GeneratedXML: parallel arrays, and
                 // the region must lie in 0..8.
                 for (int i = 0; i < this.CustomGameType.Length; i++)
                 {
-                    if (!this.GameTypes[5][i])
+                    if (!this.SelectedGames[5][i])
                     {
                         continue;
                     }
@@ -488,23 +488,23 @@ namespace Pokemon_Mystery_Gift_Editor
                         case Enums.GameType.Platinum: offset = ActionReplay._Pt_MemOffset[(int)region]; break;
                         case Enums.GameType.HeartGoldSoulSilver: offset = ActionReplay._HGSS_MemOffset[(int)region]; break;
                     }
-                    sb += "!!!" + name + "\r\n";
-                    sb += "!!" + id + "\r\n\r\n";
+                    text += "!!!" + name + "\r\n";
+                    text += "!!" + id + "\r\n\r\n";
                     for (int ii = 0; ii < this.PGTs.Length; ii++)
                     {
-                        sb += "::" + "Gift " + (ii + 1 + this.Number) + ": " + this.PGTs[ii].Name + "\r\n";
-                        sb += this.PGTs[ii].ARCode(gameType, offset, ii + this.Number, this.Trigger, this.PGTs[ii].Active);
-                        sb += "\r\n\r\n";
+                        text += "::" + "Gift " + (ii + 1 + this.Number) + ": " + this.PGTs[ii].Name + "\r\n";
+                        text += this.PGTs[ii].ARCode(gameType, offset, ii + this.Number, this.Trigger, this.PGTs[ii].Active);
+                        text += "\r\n\r\n";
                     }
                     for (int ii = 0; ii < this.PCDs.Length; ii++)
                     {
-                        sb += "::" + "Card " + (ii + 1 + this.Number) + ": " + this.PCDs[ii].Name + "\r\n";
-                        sb += this.PCDs[ii].ARCode(gameType, offset, ii + this.Number, this.Trigger, this.PCDs[ii].Active);
-                        sb += "\r\n\r\n";
+                        text += "::" + "Card " + (ii + 1 + this.Number) + ": " + this.PCDs[ii].Name + "\r\n";
+                        text += this.PCDs[ii].ARCode(gameType, offset, ii + this.Number, this.Trigger, this.PCDs[ii].Active);
+                        text += "\r\n\r\n";
                     }
-                    sb += "\r\n";
+                    text += "\r\n";
                 }
-                return sb;
+                return text;
             }
         }
         /// <summary>
@@ -522,17 +522,17 @@ namespace Pokemon_Mystery_Gift_Editor
                 {
                     return "Unsupported or unknown game";
                 }
-                string sb = "";
+                string text = "";
                 uint offset = 0x00000000;
                 switch (this.Game)
                 {
                     // The region value indexes both the name/ID tables and the family's offset
                     // table. A Game value outside these cases leaves the offset at 0.
-                    case Enums.Game.Diamond: sb += "!!!" + ActionReplay._Diamond[(int)this.GameRegion] + "\r\n!!" + ActionReplay._Diamond_Id[(int)this.GameRegion] + "\r\n\r\n"; offset = ActionReplay._DP_MemOffset[(int)this.GameRegion]; break;
-                    case Enums.Game.Pearl: sb += "!!!" + ActionReplay._Pearl[(int)this.GameRegion] + "\r\n!!" + ActionReplay._Pearl_Id[(int)this.GameRegion] + "\r\n\r\n"; offset = ActionReplay._DP_MemOffset[(int)this.GameRegion]; break;
-                    case Enums.Game.Platinum: sb += "!!!" + ActionReplay._Platinum[(int)this.GameRegion] + "\r\n!!" + ActionReplay._Platinum_Id[(int)this.GameRegion] + "\r\n\r\n"; offset = ActionReplay._Pt_MemOffset[(int)this.GameRegion]; break;
-                    case Enums.Game.HeartGold: sb += "!!!" + ActionReplay._HeartGold[(int)this.GameRegion] + "\r\n!!" + ActionReplay._HeartGold_Id[(int)this.GameRegion] + "\r\n\r\n"; offset = ActionReplay._HGSS_MemOffset[(int)this.GameRegion]; break;
-                    case Enums.Game.SoulSilver: sb += "!!!" + ActionReplay._SoulSilver[(int)this.GameRegion] + "\r\n!!" + ActionReplay._SoulSilver_Id[(int)this.GameRegion] + "\r\n\r\n"; offset = ActionReplay._HGSS_MemOffset[(int)this.GameRegion]; break;
+                    case Enums.Game.Diamond: text += "!!!" + ActionReplay._Diamond[(int)this.GameRegion] + "\r\n!!" + ActionReplay._Diamond_Id[(int)this.GameRegion] + "\r\n\r\n"; offset = ActionReplay._DP_MemOffset[(int)this.GameRegion]; break;
+                    case Enums.Game.Pearl: text += "!!!" + ActionReplay._Pearl[(int)this.GameRegion] + "\r\n!!" + ActionReplay._Pearl_Id[(int)this.GameRegion] + "\r\n\r\n"; offset = ActionReplay._DP_MemOffset[(int)this.GameRegion]; break;
+                    case Enums.Game.Platinum: text += "!!!" + ActionReplay._Platinum[(int)this.GameRegion] + "\r\n!!" + ActionReplay._Platinum_Id[(int)this.GameRegion] + "\r\n\r\n"; offset = ActionReplay._Pt_MemOffset[(int)this.GameRegion]; break;
+                    case Enums.Game.HeartGold: text += "!!!" + ActionReplay._HeartGold[(int)this.GameRegion] + "\r\n!!" + ActionReplay._HeartGold_Id[(int)this.GameRegion] + "\r\n\r\n"; offset = ActionReplay._HGSS_MemOffset[(int)this.GameRegion]; break;
+                    case Enums.Game.SoulSilver: text += "!!!" + ActionReplay._SoulSilver[(int)this.GameRegion] + "\r\n!!" + ActionReplay._SoulSilver_Id[(int)this.GameRegion] + "\r\n\r\n"; offset = ActionReplay._HGSS_MemOffset[(int)this.GameRegion]; break;
                 }
                 // A zero offset marks an edition with no known address, for example Diamond or
                 // HeartGold at index 2.
@@ -544,16 +544,16 @@ namespace Pokemon_Mystery_Gift_Editor
                 // single-slot constructor.
                 if (this.PGTs.Length == 1)
                 {
-                    sb += "::" + "Gift " + (this.Number + 1) + ": " + this.PGTs[0].Name + "\r\n";
+                    text += "::" + "Gift " + (this.Number + 1) + ": " + this.PGTs[0].Name + "\r\n";
                     // Here the slot is Number itself, one less than the number in the label.
-                    sb += this.PGTs[0].ARCode(Functions.ConvertGameToGameType(this.Game), offset, this.Number, this.Trigger, this.PGTs[0].Active);
-                    return sb;
+                    text += this.PGTs[0].ARCode(Functions.ConvertGameToGameType(this.Game), offset, this.Number, this.Trigger, this.PGTs[0].Active);
+                    return text;
                 }
                 else if (this.PCDs.Length == 1)
                 {
-                    sb += "::" + "Card " + (this.Number + 1) + ": " + this.PCDs[0].Name + "\r\n";
-                    sb += this.PCDs[0].ARCode(Functions.ConvertGameToGameType(this.Game), offset, this.Number, this.Trigger, this.PCDs[0].Active);
-                    return sb;
+                    text += "::" + "Card " + (this.Number + 1) + ": " + this.PCDs[0].Name + "\r\n";
+                    text += this.PCDs[0].ARCode(Functions.ConvertGameToGameType(this.Game), offset, this.Number, this.Trigger, this.PCDs[0].Active);
+                    return text;
                 }
                 // Reached only when neither array has exactly one entry.
                 return "";

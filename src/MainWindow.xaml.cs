@@ -471,10 +471,10 @@ namespace Pokemon_Mystery_Gift_Editor
                         }
                     }
                 };
-                PCDControl hex = new PCDControl();
-                hex.Pcd = file;
+                PCDControl pcdControl = new PCDControl();
+                pcdControl.Pcd = file;
                 Grid grid = new Grid();
-                grid.Children.Add(hex);
+                grid.Children.Add(pcdControl);
                 ScrollViewer sv = new ScrollViewer();
                 sv.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
                 sv.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
@@ -529,10 +529,10 @@ namespace Pokemon_Mystery_Gift_Editor
                         }
                     }
                 };
-                PGTControl hex = new PGTControl();
-                hex.Pgt = file;
+                PGTControl pgtControl = new PGTControl();
+                pgtControl.Pgt = file;
                 Grid grid = new Grid();
-                grid.Children.Add(hex);
+                grid.Children.Add(pgtControl);
                 ScrollViewer sv = new ScrollViewer();
                 sv.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
                 sv.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
@@ -564,11 +564,11 @@ namespace Pokemon_Mystery_Gift_Editor
 
                 FileInfo fileInfo = new FileInfo(fileName);
 
-                PGFControl hex = new PGFControl();
-                hex.Pgf = file;
-                hex.AdvancedEditing = this.checkBoxEnableAdvancedEditing.IsChecked == true;
+                PGFControl pgfControl = new PGFControl();
+                pgfControl.Pgf = file;
+                pgfControl.AdvancedEditing = this.checkBoxEnableAdvancedEditing.IsChecked == true;
                 Grid grid = new Grid();
-                grid.Children.Add(hex);
+                grid.Children.Add(pgfControl);
                 ScrollViewer sv = new ScrollViewer();
                 sv.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
                 sv.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
@@ -583,7 +583,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 {
                     if (e.Source is TabItem)
                     {
-                        if (hex.Pgf.HasChanged)
+                        if (pgfControl.Pgf.HasChanged)
                         {
                             MessageBoxResult result = MessageBox.Show(this, "The contents of this file have been changed.\r\nWould you like to save it before closing?", "Close File", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                             if (result == MessageBoxResult.Yes)
@@ -606,7 +606,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     {
                         if (e.Source is TabItem)
                         {
-                            if (hex.Pgf.HasChanged)
+                            if (pgfControl.Pgf.HasChanged)
                             {
                                 MessageBoxResult result = MessageBox.Show(this, "The contents of this file have been changed.\r\nWould you like to save it before closing?", "Close File", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                                 if (result == MessageBoxResult.Yes)
@@ -647,11 +647,11 @@ namespace Pokemon_Mystery_Gift_Editor
 
                 FileInfo fileInfo = new FileInfo(fileName);
 
-                PGAControl hex = new PGAControl();
-                hex.Pga = file;
-                hex.AdvancedEditing = this.checkBoxEnableAdvancedEditing.IsChecked == true;
+                PGAControl pgaControl = new PGAControl();
+                pgaControl.Pga = file;
+                pgaControl.AdvancedEditing = this.checkBoxEnableAdvancedEditing.IsChecked == true;
                 Grid grid = new Grid();
-                grid.Children.Add(hex);
+                grid.Children.Add(pgaControl);
                 ScrollViewer sv = new ScrollViewer();
                 sv.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
                 sv.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
@@ -666,7 +666,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 {
                     if (e.Source is TabItem)
                     {
-                        if (hex.Pga.HasChanged)
+                        if (pgaControl.Pga.HasChanged)
                         {
                             MessageBoxResult result = MessageBox.Show(this, "The contents of this file have been changed.\r\nWould you like to save it before closing?", "Close File", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                             if (result == MessageBoxResult.Yes)
@@ -689,7 +689,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     {
                         if (e.Source is TabItem)
                         {
-                            if (hex.Pga.HasChanged)
+                            if (pgaControl.Pga.HasChanged)
                             {
                                 MessageBoxResult result = MessageBox.Show(this, "The contents of this file have been changed.\r\nWould you like to save it before closing?", "Close File", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                                 if (result == MessageBoxResult.Yes)
@@ -742,16 +742,16 @@ namespace Pokemon_Mystery_Gift_Editor
                 tab.Content = sv;
                 if ((file.GameType == Enums.GameType.DiamondPearl) || (file.GameType == Enums.GameType.Platinum) || (file.GameType == Enums.GameType.HeartGoldSoulSilver))
                 {
-                    SAVControl hex = new SAVControl();
-                    hex.Sav = file;
-                    grid.Children.Add(hex);
+                    SAVControl savControl = new SAVControl();
+                    savControl.Sav = file;
+                    grid.Children.Add(savControl);
 
                     tab.Tag = file;
                     tab.CloseTab += delegate(object sender, RoutedEventArgs e)
                     {
                         if (e.Source is TabItem)
                         {
-                            if (hex.Sav.HasChanged)
+                            if (savControl.Sav.HasChanged)
                             {
                                 MessageBoxResult result = MessageBox.Show(this, "The contents of this file have been changed.\r\nWould you like to save it before closing?", "Close File", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                                 if (result == MessageBoxResult.Yes)
@@ -774,7 +774,7 @@ namespace Pokemon_Mystery_Gift_Editor
                         {
                             if (e.Source is TabItem)
                             {
-                                if (hex.Sav.HasChanged)
+                                if (savControl.Sav.HasChanged)
                                 {
                                     MessageBoxResult result = MessageBox.Show(this, "The contents of this file have been changed.\r\nWould you like to save it before closing?", "Close File", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                                     if (result == MessageBoxResult.Yes)
@@ -795,16 +795,16 @@ namespace Pokemon_Mystery_Gift_Editor
                 }
                 else if (file.GameType == Enums.GameType.BlackWhite)
                 {
-                    SAVBWControl hex = new SAVBWControl();
-                    hex.Sav = file;
-                    grid.Children.Add(hex);
+                    SAVBWControl savBWControl = new SAVBWControl();
+                    savBWControl.Sav = file;
+                    grid.Children.Add(savBWControl);
 
                     tab.Tag = file;
                     tab.CloseTab += delegate(object sender, RoutedEventArgs e)
                     {
                         if (e.Source is TabItem)
                         {
-                            if (hex.Sav.HasChanged)
+                            if (savBWControl.Sav.HasChanged)
                             {
                                 MessageBoxResult result = MessageBox.Show(this, "The contents of this file have been changed.\r\nWould you like to save it before closing?", "Close File", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                                 if (result == MessageBoxResult.Yes)
@@ -827,7 +827,7 @@ namespace Pokemon_Mystery_Gift_Editor
                         {
                             if (e.Source is TabItem)
                             {
-                                if (hex.Sav.HasChanged)
+                                if (savBWControl.Sav.HasChanged)
                                 {
                                     MessageBoxResult result = MessageBox.Show(this, "The contents of this file have been changed.\r\nWould you like to save it before closing?", "Close File", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                                     if (result == MessageBoxResult.Yes)
