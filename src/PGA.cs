@@ -194,14 +194,14 @@ namespace Pokemon_Mystery_Gift_Editor
         /// <summary>
         /// Gets the Wonder Card data at the specified index.
         /// </summary>
-        /// <param name="id">The index of the data to get from 0 to 11.</param>
+        /// <param name="index">The index of the data to get from 0 to 11.</param>
         /// <returns>A PGF containing the Wonder Card data</returns>
-        public PGF GetPGF(int id)
+        public PGF GetPGF(int index)
         {
             byte[] data = new byte[PGF._PGF_Length];
             // There is no range check. Slot 11 starts at 2500 and ends exactly at 2704, while slot
             // 12 would run past 2712 and throw.
-            Array.Copy(this.RawDataDecrypted, _PGA_PGF1 + (id * PGF._PGF_Length), data, 0, PGF._PGF_Length);
+            Array.Copy(this.RawDataDecrypted, _PGA_PGF1 + (index * PGF._PGF_Length), data, 0, PGF._PGF_Length);
             return new PGF(data);
         }
         /// <summary>
@@ -235,15 +235,15 @@ namespace Pokemon_Mystery_Gift_Editor
             return data;
         }
         /// <summary>
-        /// Sets the Wonder Card data at the specified id.
+        /// Sets the Wonder Card data at the specified index.
         /// </summary>
-        /// <param name="id">The index to set from 0 to 11</param>
+        /// <param name="index">The index to set from 0 to 11</param>
         /// <param name="pgf">The data to set to</param>
-        public void SetPGF(int id, PGF pgf)
+        public void SetPGF(int index, PGF pgf)
         {
             // Writes the working copy only. The file bytes catch up on the next Encrypt, for
             // example through RawData.
-            this.SetRawData(_PGA_PGF1 + (id * PGF._PGF_Length), pgf.RawData);
+            this.SetRawData(_PGA_PGF1 + (index * PGF._PGF_Length), pgf.RawData);
         }
         /// <summary>
         /// Sets the raw data at the specified index to the specified data.
@@ -257,11 +257,11 @@ namespace Pokemon_Mystery_Gift_Editor
         /// <summary>
         /// Wipes a PGF to all 0s at the specified index.
         /// </summary>
-        /// <param name="id">The index of the PGF to wipe from 0 to 11</param>
-        public void ResetPGF(int id)
+        /// <param name="index">The index of the PGF to wipe from 0 to 11</param>
+        public void ResetPGF(int index)
         {
             byte[] pgf = new byte[PGF._PGF_Length];
-            Array.Copy(pgf, 0, this.rawDataDecrypted, _PGA_PGF1 + (id * PGF._PGF_Length), PGF._PGF_Length);
+            Array.Copy(pgf, 0, this.rawDataDecrypted, _PGA_PGF1 + (index * PGF._PGF_Length), PGF._PGF_Length);
         }
         /// <summary>
         /// Decrypts the object's data and returns it.
@@ -333,9 +333,9 @@ namespace Pokemon_Mystery_Gift_Editor
             contentsChanged = false;
             bool passed = true;
             PGF[] pgfs = this.GetPGFs();
-            for (int id = 0; id < pgfs.Length; id++)
+            for (int index = 0; index < pgfs.Length; index++)
             {
-                PGF checkPgf = this.GetPGF(id);
+                PGF checkPgf = this.GetPGF(index);
                 bool pgfChanged;
                 // Stops at the first slot that fails. Slots cleaned before that point stay written
                 // back.
@@ -347,7 +347,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 if (pgfChanged)
                 {
                     contentsChanged = true;
-                    this.SetPGF(id, checkPgf);
+                    this.SetPGF(index, checkPgf);
                 }
             }
             return passed;

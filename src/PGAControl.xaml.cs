@@ -146,7 +146,7 @@ namespace Pokemon_Mystery_Gift_Editor
         }
 
         // GUI-Related Events //
-        private void buttonGiftImport_Click(object sender, RoutedEventArgs e)
+        private void buttonCardImport_Click(object sender, RoutedEventArgs e)
         {
             OpenFileDialog OFD = new OpenFileDialog();
             OFD.Title = "Import Pokémon Mystery Gift File for Black/White";
@@ -162,7 +162,7 @@ namespace Pokemon_Mystery_Gift_Editor
             }
         }
 
-        private void buttonGiftExport_Click(object sender, RoutedEventArgs e)
+        private void buttonCardExport_Click(object sender, RoutedEventArgs e)
         {
             SaveFileDialog SFD = new SaveFileDialog();
             SFD.Title = "Export Pokémon Mystery Gift File for Black/White";
@@ -242,9 +242,9 @@ namespace Pokemon_Mystery_Gift_Editor
         {
             // Builds a new list and assigns it through the property instead of adding to the
             // existing list.
-            List<UInt16> givenCardIds = new List<ushort>(Pga.UsedWonderCardIDs);
-            givenCardIds.Add((UInt16)numericUpDownGameUsedCardIdsAdd.Value);
-            Pga.UsedWonderCardIDs = new List<ushort>(givenCardIds);
+            List<UInt16> usedCardIds = new List<ushort>(Pga.UsedWonderCardIDs);
+            usedCardIds.Add((UInt16)numericUpDownGameUsedCardIdsAdd.Value);
+            Pga.UsedWonderCardIDs = new List<ushort>(usedCardIds);
 
             UpdateGameGUI();
             ContentsHaveChanged(sender, e);
@@ -252,7 +252,7 @@ namespace Pokemon_Mystery_Gift_Editor
 
         private void buttonGameUsedCardIdsDelete_Click(object sender, RoutedEventArgs e)
         {
-            List<UInt16> givenCardIds = new List<ushort>(Pga.UsedWonderCardIDs);
+            List<UInt16> usedCardIds = new List<ushort>(Pga.UsedWonderCardIDs);
             int removed = 0;
             for (int i = 0; i < listBoxGameUsedCardIds.Items.Count; i++)
             {
@@ -260,11 +260,11 @@ namespace Pokemon_Mystery_Gift_Editor
                 {
                     // Each earlier removal shifts later items down by one. Selecting rows 1 and 3
                     // removes index 1, then index 2.
-                    givenCardIds.RemoveAt(i - removed);
+                    usedCardIds.RemoveAt(i - removed);
                     removed++;
                 }
             }
-            Pga.UsedWonderCardIDs = new List<ushort>(givenCardIds);
+            Pga.UsedWonderCardIDs = new List<ushort>(usedCardIds);
 
             UpdateGameGUI();
             ContentsHaveChanged(sender, e);

@@ -214,12 +214,12 @@ namespace Pokemon_Mystery_Gift_Editor
 
         private void buttonGiftPokemonEdit_Click(object sender, RoutedEventArgs e)
         {
-            var tempPke = new PokemonEditor(Pgt.Pkm) { Owner = Window.GetWindow(this) };
-            if (tempPke.ShowDialog() == true)
+            var editor = new PokemonEditor(Pgt.Pkm) { Owner = Window.GetWindow(this) };
+            if (editor.ShowDialog() == true)
             {
                 // The gift gets a new PKM built from the edited RawData. If the dialog is
                 // cancelled, the gift is untouched.
-                Pgt.Pkm = new PKM(tempPke.pkm.RawData);
+                Pgt.Pkm = new PKM(editor.pkm.RawData);
                 ContentsHaveChanged(sender, new RoutedEventArgs());
                 ReloadGiftGUI();
             }

@@ -13,8 +13,8 @@ namespace Pokemon_Mystery_Gift_Editor
         /// Name bytes being edited. They are replaced only when the name dialog returns OK, and
         /// they are copied into pkm only in Window_Closing.
         /// </summary>
-        int[] temp_Name;
-        int[] temp_OTName;
+        int[] nicknameBytes;
+        int[] otNameBytes;
 
         public PKM pkm = new PKM();
 
@@ -23,8 +23,8 @@ namespace Pokemon_Mystery_Gift_Editor
             // pkm must be assigned before InitializeComponent, because the Initialized handler
             // wired in the XAML runs during that call and reads pkm.
             this.pkm = pkm;
-            temp_Name = pkm.NicknameBytes;
-            temp_OTName = pkm.OTNameBytes;
+            nicknameBytes = pkm.NicknameBytes;
+            otNameBytes = pkm.OTNameBytes;
 
             InitializeComponent();
         }
@@ -187,7 +187,7 @@ namespace Pokemon_Mystery_Gift_Editor
             else
                 pkm.HeldItem = 0;
 
-            pkm.NicknameBytes = temp_Name;
+            pkm.NicknameBytes = nicknameBytes;
             pkm.IsNicknamed = checkBoxNameNickname.IsChecked == true;
 
             pkm.PID = (uint)numericUpDownPersonalityValue.Value;
@@ -203,7 +203,7 @@ namespace Pokemon_Mystery_Gift_Editor
             pkm.Friendship = (byte)numericUpDownFriendship.Value;
             pkm.Exp = (int)numericUpDownExp.Value;
 
-            pkm.OTNameBytes = temp_OTName;
+            pkm.OTNameBytes = otNameBytes;
             // Anything other than a checked Male, including neither button checked, is stored as
             // Female.
             if (radioButtonOTGenderMale.IsChecked == true)
@@ -261,13 +261,13 @@ namespace Pokemon_Mystery_Gift_Editor
 
         private void buttonName_Click(object sender, RoutedEventArgs e)
         {
-            var window = new NameEditor(temp_Name);
+            var window = new NameEditor(nicknameBytes);
             window.Owner = this;
 
             // Cancelling the name dialog keeps the earlier bytes and label.
             if (window.ShowDialog() == true)
             {
-                temp_Name = window.textBytes;
+                nicknameBytes = window.textBytes;
                 buttonName.Content = window.text;
             }
         }
@@ -285,12 +285,12 @@ namespace Pokemon_Mystery_Gift_Editor
 
         private void buttonOTName_Click(object sender, RoutedEventArgs e)
         {
-            var window = new NameEditor(temp_OTName);
+            var window = new NameEditor(otNameBytes);
             window.Owner = this;
 
             if (window.ShowDialog() == true)
             {
-                temp_OTName = window.textBytes;
+                otNameBytes = window.textBytes;
                 buttonOTName.Content = window.text;
             }
         }

@@ -155,15 +155,15 @@ namespace Pokemon_Mystery_Gift_Editor
                 }
                 set
                 {
-                    string tempArray = "";
-                    foreach (string i in value)
+                    string text = "";
+                    foreach (string item in value)
                     {
-                        tempArray += i + ",";
+                        text += item + ",";
                     }
                     // Drops the trailing comma; an empty input leaves Value as "" which then reads
                     // back as null. Items containing ',' would split into extra items on read.
-                    if (tempArray.Length > 0) tempArray = tempArray.Remove(tempArray.Length - 1);
-                    Value = tempArray;
+                    if (text.Length > 0) text = text.Remove(text.Length - 1);
+                    Value = text;
                 }
             }
 
@@ -189,11 +189,11 @@ namespace Pokemon_Mystery_Gift_Editor
                 }
                 set
                 {
-                    string tempArray = "";
-                    foreach (bool i in value)
-                        tempArray += (i ? "1" : "0") + ",";
-                    if (tempArray.Length > 0) tempArray = tempArray.Remove(tempArray.Length - 1);
-                    Value = tempArray;
+                    string text = "";
+                    foreach (bool item in value)
+                        text += (item ? "1" : "0") + ",";
+                    if (text.Length > 0) text = text.Remove(text.Length - 1);
+                    Value = text;
                 }
             }
 
@@ -221,21 +221,21 @@ namespace Pokemon_Mystery_Gift_Editor
                 }
                 set
                 {
-                    string tempArray = "";
+                    string text = "";
                     foreach (bool[] boolArray in value)
                     {
-                        foreach (bool inumer in boolArray)
+                        foreach (bool item in boolArray)
                         {
-                            tempArray += (inumer ? "1" : "0") + ",";
+                            text += (item ? "1" : "0") + ",";
                         }
                         // Assumes every inner array has at least one item; an empty inner array
                         // here removes the previous separator or throws on the first row. Example:
                         // {{true,false},{false}} becomes "1,0|0".
-                        tempArray = tempArray.Remove(tempArray.Length - 1);
-                        tempArray += "|";
+                        text = text.Remove(text.Length - 1);
+                        text += "|";
                     }
-                    if (tempArray.Length > 0) tempArray = tempArray.Remove(tempArray.Length - 1);
-                    Value = tempArray;
+                    if (text.Length > 0) text = text.Remove(text.Length - 1);
+                    Value = text;
                 }
             }
 
@@ -261,11 +261,11 @@ namespace Pokemon_Mystery_Gift_Editor
                 }
                 set
                 {
-                    string tempArray = "";
+                    string text = "";
                     foreach (Enums.GameType gameType in value)
-                        tempArray += gameType + ",";
-                    if (tempArray.Length > 0) tempArray = tempArray.Remove(tempArray.Length - 1);
-                    Value = tempArray;
+                        text += gameType + ",";
+                    if (text.Length > 0) text = text.Remove(text.Length - 1);
+                    Value = text;
                 }
             }
 
@@ -278,22 +278,22 @@ namespace Pokemon_Mystery_Gift_Editor
                         if (Value.Trim() == "")
                             return null;
                         string[] stringArray = ParseArray();
-                        Enums.GameRegion[] typeArray = new Enums.GameRegion[stringArray.Length];
-                        for (int i = 0; i < typeArray.Length; i++)
+                        Enums.GameRegion[] regionArray = new Enums.GameRegion[stringArray.Length];
+                        for (int i = 0; i < regionArray.Length; i++)
                         {
-                            typeArray[i] = (Enums.GameRegion)Enum.Parse(typeof(Enums.GameRegion), stringArray[i]);
+                            regionArray[i] = (Enums.GameRegion)Enum.Parse(typeof(Enums.GameRegion), stringArray[i]);
                         }
-                        return typeArray;
+                        return regionArray;
                     }
                     return DefaultValue as Enums.GameRegion[];
                 }
                 set
                 {
-                    string tempArray = "";
+                    string text = "";
                     foreach (Enums.GameRegion gameRegion in value)
-                        tempArray += gameRegion + ",";
-                    if (tempArray.Length > 0) tempArray = tempArray.Remove(tempArray.Length - 1);
-                    Value = tempArray;
+                        text += gameRegion + ",";
+                    if (text.Length > 0) text = text.Remove(text.Length - 1);
+                    Value = text;
                 }
             }
 

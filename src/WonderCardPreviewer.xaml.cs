@@ -219,35 +219,35 @@ namespace Pokemon_Mystery_Gift_Editor
                     // disk.
                     case 6:
                         #region Remove unnecessary PNG chunks
-                            System.IO.MemoryStream bitmap = new System.IO.MemoryStream();
-                            wonderCard.WonderCardBitmap.Save(bitmap, System.Drawing.Imaging.ImageFormat.Png);
-                            byte[] bitmapData = new byte[bitmap.Length];
-                            bitmap.Position = 0;
+                            System.IO.MemoryStream pngStream = new System.IO.MemoryStream();
+                            wonderCard.WonderCardBitmap.Save(pngStream, System.Drawing.Imaging.ImageFormat.Png);
+                            byte[] pngData = new byte[pngStream.Length];
+                            pngStream.Position = 0;
                             // A single Read is used for the whole buffer; the length is cast to
                             // int, so this assumes an image under 2 GB.
-                            bitmap.Read(bitmapData, 0, (int)bitmap.Length);
+                            pngStream.Read(pngData, 0, (int)pngStream.Length);
 
                             // Each call returns a new array, so the result must be reassigned
                             // before the next chunk name is removed.
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "bKGD");
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "cHRM");
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "gAMA");
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "hIST");
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "iCCP");
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "iTXt");
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "pHYs");
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "sBIT");
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "sPLT");
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "sRGB");
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "tEXt");
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "tIME");
-                            bitmapData = Functions.RemoveChunkFromPngImage(bitmapData, "zTXt");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "bKGD");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "cHRM");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "gAMA");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "hIST");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "iCCP");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "iTXt");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "pHYs");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "sBIT");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "sPLT");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "sRGB");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "tEXt");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "tIME");
+                            pngData = Functions.RemoveChunkFromPngImage(pngData, "zTXt");
 
                             // FileMode.Create truncates an existing file; the file is closed even
                             // if Write throws.
                             using (System.IO.Stream imageFile = System.IO.File.Open(dialog.FileName, System.IO.FileMode.Create))
-                                imageFile.Write(bitmapData, 0, bitmapData.Length);
-                            bitmap.Close();
+                                imageFile.Write(pngData, 0, pngData.Length);
+                            pngStream.Close();
                             break;
                         #endregion
                     case 7: wonderCard.WonderCardBitmap.Save(dialog.FileName, System.Drawing.Imaging.ImageFormat.Tiff); break;
