@@ -171,7 +171,7 @@ namespace Pokemon_Mystery_Gift_Editor
                     checkBox.IsChecked = true;
 
                     stackPanelCustomIds.Children.Add(checkBox);
-                    AddContextMenuToCustomIdsCheckBox(ref checkBox, values);
+                    AddContextMenuToCustomIdsCheckBox(checkBox, values);
                 }
             }
 
@@ -571,7 +571,7 @@ namespace Pokemon_Mystery_Gift_Editor
 
             // The checkbox is appended after the list entries, so it lands at the same index.
             stackPanelCustomIds.Children.Add(checkBox);
-            AddContextMenuToCustomIdsCheckBox(ref checkBox, values);
+            AddContextMenuToCustomIdsCheckBox(checkBox, values);
             ResetCustomIdsValues();
         }
 
@@ -603,7 +603,7 @@ namespace Pokemon_Mystery_Gift_Editor
             checkBox.Content = string.Format("{0} - {1}, {2} ({3})", textBoxCustomIdsName.Text, gameForHeader, regionForHeader, entireId);
             stackPanelCustomIds.Children[checkBoxIndex] = checkBox;
 
-            AddContextMenuToCustomIdsCheckBox(ref checkBox, values);
+            AddContextMenuToCustomIdsCheckBox(checkBox, values);
 
             ((Button)sender).Tag = null;
             buttonCustomIdsAdd.IsEnabled = true;
@@ -704,7 +704,7 @@ namespace Pokemon_Mystery_Gift_Editor
         }
 
         #region Methods
-        private void AddContextMenuToCustomIdsCheckBox(ref CheckBox checkBox, Dictionary<string, string> values)
+        private void AddContextMenuToCustomIdsCheckBox(CheckBox checkBox, Dictionary<string, string> values)
         {
             ContextMenu contextMenu = new ContextMenu();
             MenuItem[] menuItems = new MenuItem[] { new MenuItem(), new MenuItem() };
@@ -880,7 +880,7 @@ namespace Pokemon_Mystery_Gift_Editor
             }
             else if (comboBoxARDSPreviewType.Items.Count == 2)
             {
-                if (comboBoxARDSPreviewType.SelectedIndex == 0 && comboBoxARDSPreviewType.SelectedIndex >= 0)
+                if (comboBoxARDSPreviewType.SelectedIndex == 0)
                 {
                     PGT pgt = new PGT(PGTs[comboBoxARDSPreviewType.SelectedIndex].RawData, PGTs[comboBoxARDSPreviewType.SelectedIndex].Active);
                     if (((CheckBox)stackPanelGiftsAndCards.Children[11]).IsChecked == true || !stackPanelGiftsAndCards.Children[11].IsEnabled)

@@ -456,13 +456,13 @@ namespace Pokemon_Mystery_Gift_Editor
                         text += "!!" + ids[ii] + "\r\n\r\n";
                         for (int iii = 0; iii < this.PGTs.Length; iii++)
                         {
-                            text += "::" + "Gift " + (iii + 1 + this.Number) + ": " + this.PGTs[iii].Name + "\r\n";
+                            text += "::Gift " + (iii + 1 + this.Number) + ": " + this.PGTs[iii].Name + "\r\n";
                             text += this.PGTs[iii].ARCode(gameType, offsets[ii], iii + this.Number, this.Trigger, this.PGTs[iii].Active);
                             text += "\r\n\r\n";
                         }
                         for (int iii = 0; iii < this.PCDs.Length; iii++)
                         {
-                            text += "::" + "Card " + (iii + 1 + this.Number) + ": " + this.PCDs[iii].Name + "\r\n";
+                            text += "::Card " + (iii + 1 + this.Number) + ": " + this.PCDs[iii].Name + "\r\n";
                             text += this.PCDs[iii].ARCode(gameType, offsets[ii], iii + this.Number, this.Trigger, this.PCDs[iii].Active);
                             text += "\r\n\r\n";
                         }
@@ -492,13 +492,13 @@ namespace Pokemon_Mystery_Gift_Editor
                     text += "!!" + id + "\r\n\r\n";
                     for (int ii = 0; ii < this.PGTs.Length; ii++)
                     {
-                        text += "::" + "Gift " + (ii + 1 + this.Number) + ": " + this.PGTs[ii].Name + "\r\n";
+                        text += "::Gift " + (ii + 1 + this.Number) + ": " + this.PGTs[ii].Name + "\r\n";
                         text += this.PGTs[ii].ARCode(gameType, offset, ii + this.Number, this.Trigger, this.PGTs[ii].Active);
                         text += "\r\n\r\n";
                     }
                     for (int ii = 0; ii < this.PCDs.Length; ii++)
                     {
-                        text += "::" + "Card " + (ii + 1 + this.Number) + ": " + this.PCDs[ii].Name + "\r\n";
+                        text += "::Card " + (ii + 1 + this.Number) + ": " + this.PCDs[ii].Name + "\r\n";
                         text += this.PCDs[ii].ARCode(gameType, offset, ii + this.Number, this.Trigger, this.PCDs[ii].Active);
                         text += "\r\n\r\n";
                     }
@@ -544,14 +544,14 @@ namespace Pokemon_Mystery_Gift_Editor
                 // single-slot constructor.
                 if (this.PGTs.Length == 1)
                 {
-                    text += "::" + "Gift " + (this.Number + 1) + ": " + this.PGTs[0].Name + "\r\n";
+                    text += "::Gift " + (this.Number + 1) + ": " + this.PGTs[0].Name + "\r\n";
                     // Here the slot is Number itself, one less than the number in the label.
                     text += this.PGTs[0].ARCode(Functions.ConvertGameToGameType(this.Game), offset, this.Number, this.Trigger, this.PGTs[0].Active);
                     return text;
                 }
                 else if (this.PCDs.Length == 1)
                 {
-                    text += "::" + "Card " + (this.Number + 1) + ": " + this.PCDs[0].Name + "\r\n";
+                    text += "::Card " + (this.Number + 1) + ": " + this.PCDs[0].Name + "\r\n";
                     text += this.PCDs[0].ARCode(Functions.ConvertGameToGameType(this.Game), offset, this.Number, this.Trigger, this.PCDs[0].Active);
                     return text;
                 }

@@ -98,7 +98,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
                 DateTime baseDateTime = new DateTime(2000, 1, 1);
                 DateTime buildDate = baseDateTime.AddDays(Assembly.GetExecutingAssembly().GetName().Version.Build);
-                this.Title += String.Format(" (v{0}.{1}{2})", Assembly.GetExecutingAssembly().GetName().Version.Major, Assembly.GetExecutingAssembly().GetName().Version.Minor, "");
+                this.Title += String.Format(" (v{0}.{1})", Assembly.GetExecutingAssembly().GetName().Version.Major, Assembly.GetExecutingAssembly().GetName().Version.Minor);
                 this.textBlockVersionInfo.Text = String.Format("Version {0}.{1}.{2}.{3} - built on {4}", fileVersionInfo.FileMajorPart, fileVersionInfo.FileMinorPart, fileVersionInfo.FileBuildPart, fileVersionInfo.FilePrivatePart, buildDate.ToLongDateString());
                 
                 // Load file given via the command-line.

@@ -82,11 +82,11 @@ namespace Pokemon_Mystery_Gift_Editor
 
             #region Sort combo boxes
             // Sorting must come before the "(none)" inserts so that entry stays at index 0.
-            Functions.SortItemsInComboBox(ref this.comboBoxMove1, ListSortDirection.Ascending);
-            Functions.SortItemsInComboBox(ref this.comboBoxMove2, ListSortDirection.Ascending);
-            Functions.SortItemsInComboBox(ref this.comboBoxMove3, ListSortDirection.Ascending);
-            Functions.SortItemsInComboBox(ref this.comboBoxMove4, ListSortDirection.Ascending);
-            Functions.SortItemsInComboBox(ref this.comboBoxHeldItem, ListSortDirection.Ascending);
+            Functions.SortItemsInComboBox(this.comboBoxMove1, ListSortDirection.Ascending);
+            Functions.SortItemsInComboBox(this.comboBoxMove2, ListSortDirection.Ascending);
+            Functions.SortItemsInComboBox(this.comboBoxMove3, ListSortDirection.Ascending);
+            Functions.SortItemsInComboBox(this.comboBoxMove4, ListSortDirection.Ascending);
+            Functions.SortItemsInComboBox(this.comboBoxHeldItem, ListSortDirection.Ascending);
             #endregion
 
             #region Insert "(none)" at index 0
@@ -121,7 +121,7 @@ namespace Pokemon_Mystery_Gift_Editor
                 radioButtonGenderMale.IsEnabled = (possibleGender & Enums.Gender.Male) == Enums.Gender.Male;
                 radioButtonGenderFemale.IsEnabled = (possibleGender & Enums.Gender.Female) == Enums.Gender.Female;
                 // A Gender of 0 has neither flag set and is shown as Male.
-                radioButtonGenderMale.IsChecked = (pkm.Gender & Enums.Gender.Male) == Enums.Gender.Male || pkm.Gender == 0;
+                radioButtonGenderMale.IsChecked = (pkm.Gender & Enums.Gender.Male) == Enums.Gender.Male || pkm.Gender == Enums.Gender.Genderless;
                 radioButtonGenderFemale.IsChecked = (pkm.Gender & Enums.Gender.Female) == Enums.Gender.Female;
 
                 numericUpDownPersonalityValue.Value = pkm.PID;
