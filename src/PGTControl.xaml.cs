@@ -60,8 +60,8 @@ namespace Pokemon_Mystery_Gift_Editor
             checkBoxGiftActive.IsChecked = pgt.Active;
 
             // Setting the box here fires checkBoxGiftDetails_CheckedChanged, which may force the
-            // number to 1 or 0. So the next line must come after it: a Value of 5 first becomes 1, then
-            // is restored to 5.
+            // number to 1 or 0. So the Value line below must come after it: a Value of 5 first becomes
+            // 1, then is restored to 5.
             if (Pgt.Value >= 1)
                 checkBoxGiftDetails.IsChecked = true;
             else
